@@ -1,0 +1,30 @@
+using System;
+using System.ComponentModel;
+
+namespace Brabenex.Model.Data.Entities
+{
+	/// <summary>
+	/// SearchValue is get-only, so it is derived from the contact rather than stored separately.
+	/// </summary>
+	public interface IContact : IEquatable<IContact>
+	{
+		ContactType ContactType { get; set; }
+		string Value { get; set; }
+		string Description { get; set; }
+		string SearchValue { get; }
+		UrlDestType UrlDestType { get; set; }
+	}
+
+	/// <summary>
+	/// Backed by byte with explicit values 0 to 2; keep the numbers stable if members are added.
+	/// </summary>
+	public enum UrlDestType : byte
+	{
+		[Description("Интернет")]
+		Internet = 0,
+		[Description("Локалка")]
+		LocalNet = 1,
+		[Description("Инет + Локалка")]
+		InternetAndLocal = 2
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Brabenex.Model.Search
+{
+	/// <summary>
+	/// Each member is a single bit so members can be combined; All is 0xFFFF, which covers bits
+	/// that have no named member.
+	/// </summary>
+	[Flags]
+	public enum RequestObjectType
+	{
+		Company = 1,
+		Rubric = 2,
+		Address = 4,
+		Street = 8,
+		Activity = 16,
+		ActivityRubric = 32,
+		PTStopsWithName = 64,
+		RouteMaster = 128,
+
+		All = 0xFFFF,
+	}
+}

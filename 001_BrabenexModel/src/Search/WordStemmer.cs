@@ -1,0 +1,9 @@
+namespace Brabenex.Model.Search
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class WordStemmer
+	{
+	}
+}

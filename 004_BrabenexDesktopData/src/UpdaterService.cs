@@ -1,0 +1,59 @@
+using System;
+using System.Net;
+using System.IO;
+using System.Xml.Serialization;
+
+namespace Brabenex.Desktop.Data
+{
+    public class UpdaterService : IUpdaterService
+    {
+        public DataUpdatesInfo GetUpdatesInfo(string serverUrl)
+        {
+            if (!serverUrl.EndsWith("/"))
+            {
+                serverUrl += "/";
+            }
+            WebResponse response = WebRequest.Create(serverUrl + "updInfo.xml").GetResponse();
+            Stream stream = response.GetResponseStream();
+
+            var streamWriter = new XmlSerializer(typeof(DataUpdatesInfo));
+            return (DataUpdatesInfo)streamWriter.Deserialize(stream);
+        }
+
+        public Stream GetInstallerStream(string serverUrl, string version)
+        {
+            if (!serverUrl.EndsWith("/"))
+            {
+                serverUrl += "/";
+            }
+            WebResponse response = WebRequest.Create(serverUrl + "Brabenex.Desktop_Setup_" + version + ".exe").GetResponse();
+            Stream stream = response.GetResponseStream();
+
+            return stream;
+        }
+
+        public Stream GetUpdatePackageStream(string serverUrl, int snapshotId, int updateNo)
+        {
+            if (!serverUrl.EndsWith("/"))
+            {
+                serverUrl += "/";
+            }
+            WebResponse response = WebRequest.Create(serverUrl + string.Format("s{0:0000}/u{1:0000}.dat", snapshotId, updateNo)).GetResponse();
+            Stream stream = response.GetResponseStream();
+
+            return stream;
+        }
+
+        public Stream GetBuildingSortIndexStream(string serverUrl, int snapshotId)
+        {
+            if (!serverUrl.EndsWith("/"))
+            {
+                serverUrl += "/";
+            }
+            WebResponse response = WebRequest.Create(serverUrl + string.Format("s{0:0000}/bsi.dat", snapshotId)).GetResponse();
+            Stream stream = response.GetResponseStream();
+
+            return stream;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brabenex.View.Map.Rendering
+{
+    /// <summary>
+    /// Values are implicit from 0, so reordering changes their numbers.
+    /// </summary>
+    public enum PolyType { ptSubject, ptClip };
+}
