@@ -5,7 +5,7 @@ using Brabenex.Model.Data.Entities;
 
 namespace Brabenex.Model.Data
 {
-    public class PTRouteMasterComparer : IComparer<IPTRouteMaster>
+    public class PTRouteMasterComparer : IComparer<IPTRouteMaster>, IEqualityComparer<IPTRouteMaster>
     {
         /// <summary>
         /// Leading digits of Ref decide the order when both refs have them and they differ, so "2"
@@ -44,6 +44,19 @@ namespace Brabenex.Model.Data
 
             // compare by full name
             return String.Compare(a.Ref, b.Ref);
+        }
+
+        /// <summary>
+        /// Equal when the ordering puts them level, which happens only when the refs compare equal.
+        /// </summary>
+        public bool Equals(IPTRouteMaster a, IPTRouteMaster b)
+        {
+            return Compare(a, b) == 0;
+        }
+
+        public int GetHashCode(IPTRouteMaster routeMaster)
+        {
+            return StringComparer.CurrentCulture.GetHashCode(routeMaster.Ref);
         }
     }
 }

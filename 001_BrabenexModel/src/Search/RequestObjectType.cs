@@ -9,6 +9,7 @@ namespace Brabenex.Model.Search
 	[Flags]
 	public enum RequestObjectType
 	{
+		None = 0,
 		Company = 1,
 		Rubric = 2,
 		Address = 4,

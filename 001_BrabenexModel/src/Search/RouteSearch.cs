@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Brabenex.Model.Data;
 using Brabenex.Model.Data.Entities;
-using Brabenex.Model.Data.Repos;
+using Brabenex.Model.Data.Repositories;
 
 namespace Brabenex.Model.Search
 {

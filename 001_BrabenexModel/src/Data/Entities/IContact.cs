@@ -16,6 +16,17 @@ namespace Brabenex.Model.Data.Entities
 	}
 
 	/// <summary>
+	/// Stored as an int.
+	/// </summary>
+	public enum ContactType
+	{
+		Phone = 0,
+		Fax = 1,
+		Email = 2,
+		Website = 3
+	}
+
+	/// <summary>
 	/// Backed by byte with explicit values 0 to 2; keep the numbers stable if members are added.
 	/// </summary>
 	public enum UrlDestType : byte

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using Brabenex.Geom;
 
 namespace Brabenex.Model.Data.Entities
@@ -23,11 +22,23 @@ namespace Brabenex.Model.Data.Entities
 		Playground = 100,
 		Pitch = 110,
 		Fence = 120,
-		BusStop = 130
+		BusStop = 130,
+		PTStop = 140,
+		PublicTransportStop = 150,
+		WatercraftStop = 160,
+		Grassland = 170,
+		MilitaryBase = 180,
+		StadiumArea = 190,
+		Vineyard = 200,
+		Waterbody = 210,
+		Cemetery = 220,
+		Farmland = 230,
+		Plaza = 240,
+		Wood = 250
 	}
 
 	/// <summary>
-	/// Every map object exposes its OpenStreetMap tags through ITagged.
+	/// Every map object gives its OpenStreetMap tag values through ITagged.
 	/// </summary>
 	public interface IMapObject : IEquatable<IMapObject>, ITagged
 	{
@@ -39,6 +50,6 @@ namespace Brabenex.Model.Data.Entities
 
 	public interface ITagged
 	{
-		IEnumerable<ITag> OpenStreetMapTags { get; }
+		string GetTagValue(string tag);
 	}
 }

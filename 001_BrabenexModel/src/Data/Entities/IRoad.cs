@@ -31,6 +31,18 @@ namespace Brabenex.Model.Data.Entities
 		LivingStreet = 50,
 		Service = 60,
 		Track = 70,
-		Pedestrian = 80
+		Pedestrian = 80,
+		FourLane = 90,
+		TwoLane = 100,
+		OneLaneTwoLine = 110,
+		OneLaneOneLine = 120,
+		Unknown = 130,
+		TramTrack = 140,
+		BusRoute = 150,
+		PedestrianWay = 160,
+		Cycleway = 170,
+		MotorWay = 180,
+		Unclassified = 190,
+		Footway = 200
 	}
 }
