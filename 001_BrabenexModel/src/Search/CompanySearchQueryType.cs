@@ -16,6 +16,7 @@ namespace Brabenex.Model.Search
 		Building,
 		Text,
 		Start,
-		Auto
+		Auto,
+		NearestTo
 	}
 }

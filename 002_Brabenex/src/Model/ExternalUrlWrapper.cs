@@ -28,7 +28,7 @@ namespace Brabenex.Model
                 url = Uri.EscapeDataString(uriBuilder.Uri.ToString());
 
                 // Any other destination type returns the escaped URL without a redirect wrapper.
-                if (destType == UrlDestType.Url || destType == UrlDestType.Network)
+                if (destType == UrlDestType.Internet || destType == UrlDestType.InternetAndLocal)
                 {
                     url = string.Format("http://redirect.example/extlink.php?url={0}&src={1}", url, Uri.EscapeDataString(src));
                 }

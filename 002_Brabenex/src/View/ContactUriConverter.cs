@@ -13,10 +13,10 @@ namespace Brabenex.View
 			// A missing contact or empty value throws rather than yielding an empty link.
 			if (contact == null || string.IsNullOrEmpty(contact.Value)) throw new ArgumentException();
 			string contactValue = contact.Value;
-			if (contact.ContactType == Model.Data.Entities.ContactType.WebSite && !contactValue.StartsWith("http://") && !contactValue.StartsWith("https://")) contactValue = "http://" + contactValue;
+			if (contact.ContactType == Model.Data.Entities.ContactType.Website && !contactValue.StartsWith("http://") && !contactValue.StartsWith("https://")) contactValue = "http://" + contactValue;
 
 			// With parameter "Text" the plain string is returned and no mailto prefix is added.
-			if (contact.ContactType == Model.Data.Entities.ContactType.EMail && (string)parameter != "Text") contactValue = "mailto:" + contactValue;
+			if (contact.ContactType == Model.Data.Entities.ContactType.Email && (string)parameter != "Text") contactValue = "mailto:" + contactValue;
 			return (string)parameter == "Text" ? (object)contactValue : new Uri(contactValue);
 		}
 

@@ -17,9 +17,9 @@ namespace Brabenex.View
 		{
 			switch (source)
 			{
-				case NeedCheckOnPlace.Maybe: return "Желательна проверка на месте";
-				case NeedCheckOnPlace.Needed: return "Требуется проверка на месте";
-				case NeedCheckOnPlace.Doing: return "Проверка на месте осуществляется";
+				case NeedCheckOnPlace.Yes: return "Желательна проверка на месте";
+				case NeedCheckOnPlace.Required: return "Требуется проверка на месте";
+				case NeedCheckOnPlace.Processing: return "Проверка на месте осуществляется";
 				// Any other value, including the no-check state, yields null so the bound text
 				// shows nothing.
 				default: return null;

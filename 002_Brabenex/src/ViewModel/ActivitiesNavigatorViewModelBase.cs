@@ -1,5 +1,4 @@
 using System.Collections.ObjectModel;
-using Brabenex.Aux;
 using Brabenex.Geom;
 using Brabenex.Model.Data;
 using Brabenex.Model.Data.Entities;
@@ -55,7 +54,7 @@ namespace Brabenex.ViewModel
 			NavigateToCompanyCommand = new RelayCommand<ICompany>(
                 delegate(ICompany company)
                 {
-                    companySearch.FindCompany(company, new SearchQueryRefererInfo(SearchQueryRefererType.ActivitiesNavigator));
+                    companySearch.FindCompany(company, new SearchQueryRefererInfo(SearchQueryRefererType.Activity));
                 }
             );
 			NavigateToActivityPlaceCommand = new RelayCommand<IActivityPlace>(

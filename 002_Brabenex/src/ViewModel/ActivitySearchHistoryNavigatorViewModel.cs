@@ -66,7 +66,7 @@ namespace Brabenex.ViewModel
 			get
 			{
 				var q = CurrentItem;
-				return q != null && q.ToString() != "" && (q.Type != ActivitySearchQueryType.PredefinedFilter || searchHistory.Items.Count > 1);
+				return q != null && q.ToString() != "" && (q.Type != ActivitySearchQueryType.Start || searchHistory.Items.Count > 1);
 			}
 		}
 

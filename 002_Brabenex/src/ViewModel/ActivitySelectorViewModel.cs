@@ -79,7 +79,7 @@ namespace Brabenex.ViewModel
             // the panel.
             activitySearch.NewSearchResult += (s, e) =>
                 {
-                    if (e.Query.Type != ActivitySearchQueryType.ByFilterParams)
+                    if (e.Query.Type != ActivitySearchQueryType.Filtered)
                         IsExpanded = false;
                 };
             // A rule returning true means an error. Empty input is allowed and means no bound;

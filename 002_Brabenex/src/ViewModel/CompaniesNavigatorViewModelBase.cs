@@ -4,7 +4,6 @@ using Brabenex.Geom;
 using Brabenex.Model;
 using Brabenex.Model.Data.Entities;
 using Brabenex.Model.Search;
-using Brabenex.Model.Visualization;
 using Brabenex.ViewModel.Messages;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -100,13 +99,13 @@ namespace Brabenex.ViewModel
             IBuilding building = null;
             // Query.Data is cast according to the query type; at most one of building, address and
             // office is set, and it gives each item its context.
-            if (e.Query.Type == CompanySearchQueryType.ByBuilding)
+            if (e.Query.Type == CompanySearchQueryType.Building)
                 building = (IBuilding)e.Query.Data;
             IAddress address = null;
-            if (e.Query.Type == CompanySearchQueryType.ByAddress)
+            if (e.Query.Type == CompanySearchQueryType.Address)
                 address = (IAddress)e.Query.Data;
             ICompanyOffice office = null;
-            if (e.Query.Type == CompanySearchQueryType.ByOffice)
+            if (e.Query.Type == CompanySearchQueryType.CompanyOffice)
                 office = (ICompanyOffice)e.Query.Data;
 			// Companies marked to be raised come first; OrderByDescending is stable, so the search
 			// order is kept within each group.

@@ -116,7 +116,7 @@ namespace Brabenex.ViewModel
             });
             this.NavigateToRubricCommand = new RelayCommand<IRubric>(rubric => 
             {
-                var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.RubricSelectedInCompanyInfo, this.Company);
+                var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.Company, this.Company);
                 companySearch.FindCompaniesByRubric(rubric, referrer); 
             });
         }

@@ -61,7 +61,7 @@ namespace Brabenex.ViewModel {
     /// <summary>
     /// A NoOp query is shown only when the history holds more than one entry.
     /// </summary>
-    public bool QueryIsVisible { get { return CurrentItem != null && CurrentItem.ToString() != "" && (CurrentItem.Type != CompanySearchQueryType.NoOp || searchHistory.Items.Count > 1); } }
+    public bool QueryIsVisible { get { return CurrentItem != null && CurrentItem.ToString() != "" && (CurrentItem.Type != CompanySearchQueryType.Start || searchHistory.Items.Count > 1); } }
 
     public CompanySearchQueryInfo CurrentItem { get { return searchHistory.CurrentItem; } }
 

@@ -50,7 +50,7 @@ namespace Brabenex.ViewModel
         private void NavigateContactHyperlink(IContact contact)
         {
             string url = contact.Value;
-            if (contact.ContactType == ContactType.Site)
+            if (contact.ContactType == ContactType.Website)
             {
                 if (!contact.Value.StartsWith("http://") && !contact.Value.StartsWith("https://"))
                     url = "http://" + url;

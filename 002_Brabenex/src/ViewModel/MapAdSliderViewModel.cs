@@ -61,12 +61,12 @@ namespace Brabenex.ViewModel
             // either.
             if (slide.Company != null)
             {
-                var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.MapSlideClicked, slide);
+                var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.MapAdSlide, slide);
                 companySearch.FindCompany(slide.Company, referrer);
             }
             else if (slide.Activity != null)
             {
-                var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.MapSlideClicked, slide);
+                var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.MapAdSlide, slide);
                 activitySearch.FindActivity(slide.Activity, referrer);
             }
 

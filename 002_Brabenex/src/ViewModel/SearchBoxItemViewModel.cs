@@ -63,10 +63,10 @@ namespace Brabenex.ViewModel {
           case SearchItem.ItemType.Address:
             text = item.Address.Value;
             break;
-          case SearchItem.ItemType.CompanyOrg:
+          case SearchItem.ItemType.Company:
             text = item.Company.Name;
             break;
-          case SearchItem.ItemType.CompanyRubric:
+          case SearchItem.ItemType.Rubric:
             text = item.Rubric.LeafName;
             break;
           case SearchItem.ItemType.ActivityRubric:
@@ -83,22 +83,22 @@ namespace Brabenex.ViewModel {
             break;
           // List items hold no single value; the search box uses the item's Keyword instead of
           // this text when such an item is focused.
-          case SearchItem.ItemType.CompanyOrgList:
+          case SearchItem.ItemType.Companies:
             text = "<Показать все найденные организации>";
             break;
-          case SearchItem.ItemType.ActivityList:
+          case SearchItem.ItemType.Activities:
             text = "<Показать все найденные мероприятия>";
             break;
-          case SearchItem.ItemType.Point:
+          case SearchItem.ItemType.MapPoint:
             text = Projection.NativePointToString(item.MapPoint);
             break;
           case SearchItem.ItemType.MapRectArea:
             text = Projection.NativeExtentsToString(item.MapRectArea);
             break;
-          case SearchItem.ItemType.PublicTransportStop:
+          case SearchItem.ItemType.PTStopsWithName:
             text = item.PTStopsWithName.Name;
             break;
-          case SearchItem.ItemType.PublicTransportRouteTaxi:
+          case SearchItem.ItemType.RouteMaster:
             text = item.RouteMaster.Name;
             break;
           // Types without a case fall back to the underlying search object's string form.
@@ -117,9 +117,9 @@ namespace Brabenex.ViewModel {
       get {
         switch (item.Type)
         {
-          case SearchItem.ItemType.CompanyRubric:
+          case SearchItem.ItemType.Rubric:
             return "рубрика организаций";
-          case SearchItem.ItemType.CompanyOrg:
+          case SearchItem.ItemType.Company:
             return "организация";
           case SearchItem.ItemType.ActivityRubric:
             return "рубрика мероприятий";
@@ -131,17 +131,17 @@ namespace Brabenex.ViewModel {
             return "здание";
           case SearchItem.ItemType.Address:
             return "адрес";
-          case SearchItem.ItemType.Point:
+          case SearchItem.ItemType.MapPoint:
             return "координаты";
           case SearchItem.ItemType.MapRectArea:
             return "область на карте";
-          case SearchItem.ItemType.PublicTransportStop:
+          case SearchItem.ItemType.PTStopsWithName:
             return "остановка";
-          case SearchItem.ItemType.PublicTransportRouteTaxi:
+          case SearchItem.ItemType.RouteMaster:
             return "маршрутное такси";
           // элементы типа CompanyOrgList и ActivityList не имеют текста типа элемента
-          case SearchItem.ItemType.CompanyOrgList:
-          case SearchItem.ItemType.ActivityList:
+          case SearchItem.ItemType.Companies:
+          case SearchItem.ItemType.Activities:
             return "";
           default:
             return item.Type.ToString();

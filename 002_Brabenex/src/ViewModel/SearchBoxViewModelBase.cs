@@ -89,7 +89,7 @@ namespace Brabenex.ViewModel {
             try
             {
               // заменяем текст элемента на искомое значение
-              if (value.Type == SearchItem.ItemType.ActivityList || value.Type == SearchItem.ItemType.CompanyOrgList)
+              if (value.Type == SearchItem.ItemType.Activities || value.Type == SearchItem.ItemType.Companies)
                 // в случае перечня элементов берем текст поискового запроса
                 TextPattern = value.Item.Keyword;
               else
@@ -263,7 +263,7 @@ namespace Brabenex.ViewModel {
       if (item != null)
       {
         // засвечивание нового элемента
-        if ((item.Type != SearchItem.ItemType.CompanyOrgList) && (item.Type != SearchItem.ItemType.ActivityList)) {
+        if ((item.Type != SearchItem.ItemType.Companies) && (item.Type != SearchItem.ItemType.Activities)) {
           FocusedItem = item;
         } else {
           FocusedItem = null;

@@ -23,11 +23,12 @@ namespace Brabenex.Model.Data.Entities
 		Phone = 0,
 		Fax = 1,
 		Email = 2,
-		Website = 3
+		Website = 3,
+		SecondaryPhone = 4
 	}
 
 	/// <summary>
-	/// Backed by byte with explicit values 0 to 2; keep the numbers stable if members are added.
+	/// Backed by byte with explicit values; keep the numbers stable if members are added.
 	/// </summary>
 	public enum UrlDestType : byte
 	{
@@ -36,6 +37,8 @@ namespace Brabenex.Model.Data.Entities
 		[Description("Локалка")]
 		LocalNet = 1,
 		[Description("Инет + Локалка")]
-		InternetAndLocal = 2
+		InternetAndLocal = 2,
+		[Description("Реклама")]
+		Ad = 3
 	}
 }

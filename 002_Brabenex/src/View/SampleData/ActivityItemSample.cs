@@ -40,9 +40,9 @@ namespace Brabenex.View.SampleData
             // Two phone contacts with different descriptions show how duplicates of one contact
             // type are listed.
             Contacts = new ContactsViewModel(this, new List<IContact>(){
-                    new Model.Data.Entities.SampleData.Contact() {ContactType = ContactType.WEBSITE, Value="www.site.com"},
-                    new Model.Data.Entities.SampleData.Contact() {ContactType = ContactType.PHONE, Value="33-33-33", Description="заказ билетов"},
-                    new Model.Data.Entities.SampleData.Contact() {ContactType = ContactType.PHONE, Value="44-44-44", Description="решение проблем"}
+                    new Model.Data.Entities.SampleData.Contact() {ContactType = ContactType.Website, Value="www.site.com"},
+                    new Model.Data.Entities.SampleData.Contact() {ContactType = ContactType.Phone, Value="33-33-33", Description="заказ билетов"},
+                    new Model.Data.Entities.SampleData.Contact() {ContactType = ContactType.Phone, Value="44-44-44", Description="решение проблем"}
                 }, true);
 
             Organizers = new List<ICompany>() { new Model.Data.Entities.SampleData.Company { Name = "Горняк, кинотеатр" } };

@@ -21,7 +21,7 @@ namespace Brabenex.View.SampleData
         {
             // Uses the all-lines query, so the navigator shows the list of lines rather than one
             // route.
-            this.Query = new RouteSearchQueryInfo(RouteSearchQueryType.RoutesOfAllLines, null, null);
+            this.Query = new RouteSearchQueryInfo(RouteSearchQueryType.All, null, null);
             this.Routes = new List<IPTRouteMaster> {
                 new Model.Data.Entities.SampleData.PTRouteMaster
                 {
@@ -126,7 +126,7 @@ namespace Brabenex.View.SampleData
                 {
                     BackwardItems = new List<RouteSearchQueryInfo>(),
                     ForwardItems = new List<RouteSearchQueryInfo>(),
-                    CurrentItem = new RouteSearchQueryInfo(RouteSearchQueryType.RoutesOfAllLines, null, null),
+                    CurrentItem = new RouteSearchQueryInfo(RouteSearchQueryType.All, null, null),
                     QueryIsVisible = true
                 };
         }

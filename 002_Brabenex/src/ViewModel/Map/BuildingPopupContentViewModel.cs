@@ -91,7 +91,7 @@ namespace Brabenex.ViewModel.Map
             // this one building, the list is left empty. This keeps the popup from repeating the
             // search result.
             if (Building.Equals(companySearch.History.CurrentItem.Data) ||
-                ((companySearch.History.CurrentItem.Type == CompanySearchQueryType.ByAddress) &&
+                ((companySearch.History.CurrentItem.Type == CompanySearchQueryType.Address) &&
                   ((IAddress)companySearch.History.CurrentItem.Data).BuildingCount == 1 &&
                                                 (Building.Equals(((IAddress)companySearch.History.CurrentItem.Data).Buildings.Single()))))
             {

@@ -119,7 +119,7 @@ namespace Brabenex.ViewModel.Map
 
         public event EventHandler Closed;
 
-        public void ShiftRect(Vector vector)
+        public void ShiftRect(System.Windows.Vector vector)
         {
             var rect = ContentRect;
             rect.Offset(vector);

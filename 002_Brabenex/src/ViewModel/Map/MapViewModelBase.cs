@@ -325,10 +325,10 @@ namespace Brabenex.ViewModel.Map {
 				return true;
 			}
 			if (ad.CompanyOffice != null && lastCompanyQueryInfo != null && lastCompanyQueryInfo.Type != CompanySearchQueryType.NearestTo) {
-				if (ad.DisplayMode == MapAdDisplayMode.WhenOfficeIsShown || ad.DisplayMode == MapAdDisplayMode.WhenRubricIsShown) {
+				if (ad.DisplayMode == MapAdDisplayMode.Rubric || ad.DisplayMode == MapAdDisplayMode.Category) {
 					var company = ad.CompanyOffice.Company;
 					if (lastCompanyQueryCompanies.Contains(company) || company.CompanyRubrics.Any(r => queriedRubrics.Contains(r.Rubric))
-						|| (ad.DisplayMode == MapAdDisplayMode.WhenRubricIsShown && company.CompanyRubrics.Any(r => queriedRubricCategories.Contains(r.Rubric.Category)))) {
+						|| (ad.DisplayMode == MapAdDisplayMode.Category && company.CompanyRubrics.Any(r => queriedRubricCategories.Contains(r.Rubric.Category)))) {
 						return true;
 					}
 				}
@@ -506,7 +506,7 @@ namespace Brabenex.ViewModel.Map {
 				var building = (IBuilding)mapObject;
 				var session = this.dataService.NewSession();
 				if (session.CompaniesRepo.GetCompaniesCountByBuilding(building) > 0) {
-					this.companySearch.FindCompaniesByBuilding(building, new SearchQueryRefererInfo(SearchQueryRefererType.Building, building));
+					this.companySearch.FindCompaniesByBuilding(building, new SearchQueryRefererInfo(SearchQueryRefererType.BuildingPopup, building));
 				}
 			} else if (mapObject is IRoad) {
 				var street = ((IRoad)mapObject).Street;

@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using Brabenex.View.Map.SampleData;
 using Brabenex.ViewModel.Map;
 using Brabenex.ViewModel;
-using Brabenex.Model.Data.SampleData;
 
 namespace Brabenex.View.Map.SampleData
 {
