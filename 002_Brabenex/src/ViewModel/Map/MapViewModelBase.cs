@@ -74,6 +74,15 @@ namespace Brabenex.ViewModel.Map {
 			MessengerInstance.Register<ZoomMapToBuildingsMessage>(this, msg => {
 				ZoomToBuildings(msg.Buildings);
 			});
+			// Moving to a company shows its office, or the buildings of all its offices.
+			MessengerInstance.Register<MoveToCompanyMessage>(this, msg => {
+				if (msg.Office != null) {
+					ZoomToCompanyOffice(msg.Office, ZoomMapToObjectMode.Normal);
+				} else {
+					ZoomToBuildings(msg.Company.Offices.SelectMany(o => o.CertainBuilding != null ? new[] { o.CertainBuilding }
+						: o.Address != null ? o.Address.Buildings : Enumerable.Empty<IBuilding>()));
+				}
+			});
 			// A new search re-enables ads even after the user closed them.
 			this.companySearch.NewSearchResult += delegate(object sender, CompanySearchResultEventArgs e) {
 				lastCompanyQueryInfo = e.Query;
