@@ -32,9 +32,9 @@ namespace Brabenex.Desktop.Data
 			writer.Write((ushort) SortIndex);
 			writer.Write((byte) Type);
 			WriteDateWithDayPrecision(writer, DateFrom);
-		    // DateTo is stored only for RoutineDayRange items. Read must look at the same type
+		    // DateTo is stored only for range items (all but SingleDate). Read must look at the same type
 		    // after reading it, or the stream gets out of step.
-		    if (Type == ActivityCalendarItemType.RoutineDayRange)
+		    if (Type != ActivityCalendarItemType.SingleDate)
 		        WriteDateWithDayPrecision(writer, DateTo);
 		}
 
@@ -45,7 +45,7 @@ namespace Brabenex.Desktop.Data
 			SortIndex = reader.ReadUInt16();
 			Type = (ActivityCalendarItemType) reader.ReadByte();
 			DateFrom = ReadDateWithDayPrecision(reader);
-		    if (Type == ActivityCalendarItemType.RoutineDayRange)
+		    if (Type != ActivityCalendarItemType.SingleDate)
 		        DateTo = ReadDateWithDayPrecision(reader);
 		}
 

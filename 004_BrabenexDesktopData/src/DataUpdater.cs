@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Threading;
+using Brabenex.Data.Packaging;
 using Brabenex.Diagnostics;
 
 namespace Brabenex.Desktop.Data
