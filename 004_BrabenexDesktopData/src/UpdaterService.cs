@@ -17,7 +17,8 @@ namespace Brabenex.Desktop.Data
             Stream stream = response.GetResponseStream();
 
             var streamWriter = new XmlSerializer(typeof(DataUpdatesInfo));
-            return (DataUpdatesInfo)streamWriter.Deserialize(stream);
+            using (response)
+                return (DataUpdatesInfo)streamWriter.Deserialize(stream);
         }
 
         public Stream GetInstallerStream(string serverUrl, string version)
