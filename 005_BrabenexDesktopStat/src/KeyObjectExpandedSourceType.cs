@@ -17,6 +17,10 @@ namespace Brabenex.Desktop.Stat
         ManuallyFiltered = 9,
         CompanyRubricNavigator = 10,        
         ChmArticle = 11,
-        StartupAd = 12
+        StartupAd = 12,
+        SimilarItem = 13,
+        HotItem = 14,
+        Favorite = 15,
+        Branch = 16
     }
 }

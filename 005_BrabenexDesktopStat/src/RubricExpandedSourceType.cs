@@ -7,6 +7,7 @@ namespace Brabenex.Desktop.Stat
     {
         Company = 1,
         Search = 3,
-        CompanyRubricNavigator = 10
+        CompanyRubricNavigator = 10,
+        Navigator = 17
     }
 }
