@@ -1,4 +1,6 @@
 using System;
+using System.Configuration;
+using System.Linq;
 
 namespace Brabenex.Desktop.Stat
 {
@@ -6,10 +8,14 @@ namespace Brabenex.Desktop.Stat
     {
         /// <summary>
         /// Returns a new array on every call. The first entry is marked local and the second
-        /// remote.
+        /// remote. The appSettings key statReportServers (upload URLs separated by ';', the first
+        /// local, the others remote) replaces the named servers.
         /// </summary>
         public StatServerInfo[] GetStatServers(bool enabledOnly)
         {
+            var urls = ConfigurationManager.AppSettings["statReportServers"];
+            if (urls != null)
+                return urls.Split(';').Select((url, i) => new StatServerInfo { UploadUrl = url, IsLocal = i == 0, IsEnabled = true }).ToArray();
             return new []
                    {
                        new StatServerInfo
