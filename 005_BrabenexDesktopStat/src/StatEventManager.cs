@@ -33,6 +33,7 @@ namespace Brabenex.Desktop.Stat
 
         private int failedFlushAttempts;
         private int failedUploadAttempts;
+        private int eventsSinceFlush;
         private Timer flushTimer;
         private Timer uploadTimer;
         private Task<bool> uploadTask;
@@ -60,6 +61,8 @@ namespace Brabenex.Desktop.Stat
             flushTimer.Elapsed += (s, e) => Flush();
             uploadTimer = new Timer();
             uploadTimer.Elapsed += (s, e) => BeginUpload();
+            // The Nth event added since the last flush flushes at once; 0 leaves it to the timer.
+            repo.EventAdded += (s, e) => { if (FlushOnNthEvent > 0 && ++eventsSinceFlush >= FlushOnNthEvent) Flush(); };
 
             // Start proceeds only from Inactive or Error.
             State = StatEventManagerState.Inactive;
@@ -183,10 +186,11 @@ namespace Brabenex.Desktop.Stat
         }
 
         /// <summary>
-        /// Called by the flush timer and twice by StopAsync.
+        /// Called by the flush timer, by the Nth added event and twice by StopAsync.
         /// </summary>
         private void Flush()
         {
+            eventsSinceFlush = 0;
             if (repo.Flush())
             {
                 failedFlushAttempts = 0;
