@@ -63,7 +63,7 @@ namespace Brabenex.Desktop.Data
         /// <summary>
         /// Height is read-only in practice and reports the floor count. Setting it always throws.
         /// </summary>
-        public double Height { get { return Floors; } set { throw new NotSupportedException(); } }
+        public float Height { get { return Floors; } set { throw new NotSupportedException(); } }
 
         public string Name { get; set; }
 

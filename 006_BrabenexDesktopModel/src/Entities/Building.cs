@@ -13,7 +13,7 @@ namespace Brabenex.Desktop.Model.Entities
     {
         public int BuildingId { get; set; }
         public IAddress Address { get; set; }
-        public double Height { get; set; }
+        public float Height { get; set; }
         public Polygon Geom { get; set; }
         public Point LabelCenter { get; set; }
         public string Name { get; set; }

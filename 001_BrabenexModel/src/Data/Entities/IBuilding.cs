@@ -13,6 +13,6 @@ namespace Brabenex.Model.Data.Entities
 		Point LabelCenter { get; }
 		bool HideHouseNo { get; }
 		string BestDisplayId { get; }
-		double Height { get; }
+		float Height { get; }
 	}
 }

@@ -13,7 +13,7 @@ namespace Brabenex.Model.Data.Entities.SampleData
         public Point LabelCenter { get; set; }
         public bool HideHouseNo { get; set; }
         public string BestDisplayId { get; set; }
-        public double Height { get; set; }
+        public float Height { get; set; }
         public int MapObjectId { get { return BuildingId; } }
         public MapObjectType Type { get; set; }
         public string Name { get; set; }
