@@ -243,15 +243,15 @@ namespace Brabenex.View.Map.Rendering {
             clip.Inflate(20, 20);
             foreach(var mapObject in MapObjectsInRect(mapData.MapObjects, clip)) {
                 switch(mapObject.Type) {
-                    case MapObjectType.Grassland:
+                    case MapObjectType.Grass:
                     case MapObjectType.Forest:
-                    case MapObjectType.MilitaryBase:
-                    case MapObjectType.Park:
-                    case MapObjectType.StadiumArea:
-                    case MapObjectType.Vineyard:
-                    case MapObjectType.Waterbody:
-                    case MapObjectType.Cemetery:
-                    case MapObjectType.Farmland:
+                    case MapObjectType.Wood:
+                    case MapObjectType.Water:
+                    case MapObjectType.Residential:
+                    case MapObjectType.Allotments:
+                    case MapObjectType.Parking:
+                    case MapObjectType.Pitch:
+                    case MapObjectType.Playground:
                         break;
                     case MapObjectType.Plaza:
                     // Plaza falls through to default on purpose so it is not painted as a
@@ -392,7 +392,7 @@ namespace Brabenex.View.Map.Rendering {
             bool visible = false;
             bool border = false;
 
-            ScaledFloat scaledLineWidth = settings.RoadWidthByType[road.RoadType];
+            ScaledFloat scaledLineWidth = settings.RoadWidthByType.ContainsKey(road.RoadType) ? settings.RoadWidthByType[road.RoadType] : MapRendererSettings.DefaultRoadWidth;
 
             Color actualColor = Color.Empty;
             // Each road type sets visibility, border and colour from the zoom level. Types not
@@ -1192,7 +1192,7 @@ namespace Brabenex.View.Map.Rendering {
                     if(road.Equals(ignoreMapObject)) {
                         continue;
                     }
-                    float width = settings.RoadWidthByType[road.RoadType].ValueInWorldUnits(res);
+                    float width = (settings.RoadWidthByType.ContainsKey(road.RoadType) ? settings.RoadWidthByType[road.RoadType] : MapRendererSettings.DefaultRoadWidth).ValueInWorldUnits(res);
                     // The hit tolerance equals the drawn road width in world units.
                     if(road.Geom.IsWithinRaduis(location, width)) {
                         return road;
