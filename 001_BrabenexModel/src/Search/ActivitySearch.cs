@@ -28,7 +28,7 @@ namespace Brabenex.Model.Search
             // triggers the same re-run.
             history.PropertyChanged += (s, e) =>
             {
-                if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "CurrentItem")
+                if (!isAddingToHistory && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "CurrentItem"))
                 {
                     // Passing false for addToHistory is required here: adding would raise
                     // PropertyChanged again and re-enter this handler.
@@ -55,8 +55,10 @@ namespace Brabenex.Model.Search
         {
             // The query is recorded before it runs, so it stays in the history even when the
             // lookup throws.
+            isAddingToHistory = addToHistory;
             if (addToHistory)
                 history.AddItem(query);
+            isAddingToHistory = false;
 
             lastQuery = query;
 
@@ -252,6 +254,7 @@ namespace Brabenex.Model.Search
         readonly ActivitySearchHistory history;
         IEnumerable<IActivity> activities;
         ActivitySearchQueryInfo lastQuery = null;
+        bool isAddingToHistory;
 
 
         /// <summary>

@@ -17,6 +17,7 @@ namespace Brabenex.Model.Search
     private IDataService dataService;
     private RouteSearchHistory history;
     private IEnumerable<IPTRouteMaster> routes;
+    private bool isAddingToHistory;
 
     public IRouteSearchHistory History
     {
@@ -44,7 +45,7 @@ namespace Brabenex.Model.Search
       // forward do not grow the history.
       this.history.PropertyChanged += (s, e) =>
       {
-        if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "CurrentItem")
+        if (!this.isAddingToHistory && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == "CurrentItem"))
           this.FindRoutes(this.history.CurrentItem, false, true);
       };
     }
@@ -61,8 +62,10 @@ namespace Brabenex.Model.Search
     /// </summary>
     public void FindRoutes(RouteSearchQueryInfo query, bool addToHistory = true, bool activateNavigator = true)
     {
+      this.isAddingToHistory = addToHistory;
       if (addToHistory)
         this.history.AddItem(query);
+      this.isAddingToHistory = false;
       this.lastQuery = query;
       // Cleared first, so a failing query never leaves the previous query's routes behind.
       this.routes = null;
