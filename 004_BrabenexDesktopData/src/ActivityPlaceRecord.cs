@@ -14,6 +14,8 @@ namespace Brabenex.Desktop.Data
 		private Point point;
 		private string pointDescription;
 
+		public IActivityPlace Place { get; set; }
+
 		public int ActivityPlaceId { get; set; }
 
 		public int ActivityId { get; set; }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Brabenex.Model.Data;
 using Brabenex.Model.Data.Entities;
-using Brabenex.Model.Data.Images;
 using Brabenex.Model.Data.Repositories;
 using Brabenex.Geom;
 using Brabenex.Desktop.Model.Entities;
@@ -95,9 +94,9 @@ namespace Brabenex.Desktop.Model
             DateTime today = DateTime.Today;
             // Single dates count if they are today or later; other item types count until their
             // end date passes, and those without an end date always count.
-            var activities = db.Activities.Where(a => a.CalendarItems.Any(dd => (dd.Type == ActivityCalendarItemType.Date && dd.DateFrom >= today) ||
-                ((dd.Type != ActivityCalendarItemType.Date && dd.DateTo != null && dd.DateTo >= today) ||
-                    (dd.Type != ActivityCalendarItemType.Date && dd.DateTo == null))))
+            var activities = db.Activities.Where(a => a.CalendarItems.Any(dd => (dd.Type == ActivityCalendarItemType.SingleDate && dd.DateFrom >= today) ||
+                ((dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo != null && dd.DateTo >= today) ||
+                    (dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo == null))))
                 .ToList();
             activities.Sort(ActivityHelper.CompareByNextClosestDate);
             return activities;
@@ -129,7 +128,7 @@ namespace Brabenex.Desktop.Model
             if (filterParams.IsPaid != null)
             {
                 // Filter by paid
-                var avail = filterParams.IsPaid.Value ? ActivityAvailability.LimitedOver : ActivityAvailability.LimitedUnder;
+                var avail = filterParams.IsPaid.Value ? ActivityAvailability.Paid : ActivityAvailability.Free;
                 filtered = filtered.Where(a => a.Availability == avail);
             }
 
@@ -158,9 +157,9 @@ namespace Brabenex.Desktop.Model
             if (from >= DateTime.MinValue || to <= DateTime.MaxValue)
             {
                 filtered = filtered.Where(a => a.CalendarItems.Any(dd =>
-                    ((dd.Type == ActivityCalendarItemType.Date && from <= dd.DateFrom && to >= dd.DateFrom) ||
-                    (dd.Type != ActivityCalendarItemType.Date && dd.DateTo != null && from <= dd.DateTo && to >= dd.DateFrom) ||
-                    (dd.Type != ActivityCalendarItemType.Date && dd.DateTo == null))));
+                    ((dd.Type == ActivityCalendarItemType.SingleDate && from <= dd.DateFrom && to >= dd.DateFrom) ||
+                    (dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo != null && from <= dd.DateTo && to >= dd.DateFrom) ||
+                    (dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo == null))));
             }
 
             List<IActivity> sorted = filtered.ToList();

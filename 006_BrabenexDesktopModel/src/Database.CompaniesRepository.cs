@@ -4,7 +4,6 @@ using System.Linq;
 using Brabenex.Desktop.Model.Entities;
 using Brabenex.Model.Data;
 using Brabenex.Model.Data.Entities;
-using Brabenex.Model.Data.Presenters;
 using Brabenex.Model.Data.Repositories;
 
 namespace Brabenex.Desktop.Model
@@ -82,11 +81,11 @@ namespace Brabenex.Desktop.Model
 
 		public IEnumerable<ICompany> GetCompaniesByPhone(string phone, IncludeChildren includeChildren)
 		{
-			var list = new SortedList<ICompany, object>();
+			var list = new SortedList<ICompany, object>(Comparer<ICompany>.Create((a, b) => a.CompanyId.CompareTo(b.CompanyId)));
 			foreach (var company in companies.Values) {
 				bool contactFound = false;
 				foreach (var contact in company.Contacts) {
-					if (contact.ContactType != Brabenex.Model.Data.Entities.ContactType.Phones)
+					if (contact.ContactType != Brabenex.Model.Data.Entities.ContactType.Phone)
 						continue;
 					if (contact.Value.Contains(phone)) {
 						list.Add(company, null);
@@ -99,7 +98,7 @@ namespace Brabenex.Desktop.Model
 					continue;
 				foreach (var office in company.Offices) {
 					foreach (var contact in office.Contacts) {
-						if (contact.ContactType != Brabenex.Model.Data.Entities.ContactType.Phones)
+						if (contact.ContactType != Brabenex.Model.Data.Entities.ContactType.Phone)
 							continue;
 						if (contact.Value.Contains(phone)) {
 							list.Add(company, null);

@@ -249,6 +249,7 @@ namespace Brabenex.Desktop.Model {
 			foreach (RoadRecord record in roadCollection.Values) {
 				var street = record.StreetId > 0 ? (Street)((StreetRecord)streetCollection[record.StreetId]).Street : null;
 				var road = new Road {
+					RoadId = record.RoadId,
 					Street = street,
 					RoadType = record.RoadType,
 					Geom = new LineString(record.Vertices)
@@ -480,7 +481,7 @@ namespace Brabenex.Desktop.Model {
 				var activity = (Activity)this.ActivityIndex[record.ActivityId];
 				var building = record.BuildingId > 0 ? this.buildingIndex[record.BuildingId] : null;
 
-				activity.Places.Add(new ActivityPlace { Building = (Building)building, Point = record.Point, PointDescription = record.PointDescription });
+				activity.Places.Add(record.Place = new ActivityPlace { Building = (Building)building, Point = record.Point, PointDescription = record.PointDescription });
 			}
 
 			var activityCalendarItemCollection = dataIndex.Data[typeof(ActivityCalendarItemRecord)];
@@ -529,7 +530,7 @@ namespace Brabenex.Desktop.Model {
 			MapAds = new List<IMapAd>(mapAdsCollection.Count);
 			foreach (MapAdRecord record in mapAdsCollection.Values) {
 				var office = record.CompanyOfficeId > 0 ? (CompanyOffice)((CompanyOfficeRecord)officeCollection[record.CompanyOfficeId]).Office : null;
-				var activityPlace = record.ActivityPlaceId > 0 ? (ActivityPlace)this.ActivityIndex[record.ActivityPlaceId] : null;
+				var activityPlace = record.ActivityPlaceId > 0 ? (ActivityPlace)((ActivityPlaceRecord)activityPlaceCollection[record.ActivityPlaceId]).Place : null;
 				var mapAd = new MapAd {
 					ActivityPlace = activityPlace,
 					CompanyOffice = office,
