@@ -18,6 +18,8 @@ namespace Brabenex.Model.Search
 		Building,
 		Text,
 		Start,
-		Filtered
+		Filtered,
+		Favorite,
+		Similar
 	}
 }

@@ -17,6 +17,7 @@ namespace Brabenex.Model.Search
 		Text,
 		Start,
 		Auto,
-		NearestTo
+		NearestTo,
+		Favorite
 	}
 }

@@ -18,5 +18,7 @@ namespace Brabenex.Model.Search
 		ActivityRubricNavigator,
 		Special,
 		StartupAd,
+		HotItem,
+		Branch,
 	}
 }

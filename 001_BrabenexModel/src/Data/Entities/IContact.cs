@@ -20,10 +20,15 @@ namespace Brabenex.Model.Data.Entities
 	/// </summary>
 	public enum ContactType
 	{
+		[Description("Телефон")]
 		Phone = 0,
+		[Description("Факс")]
 		Fax = 1,
+		[Description("E-mail")]
 		Email = 2,
+		[Description("Сайт")]
 		Website = 3,
+		[Description("Доп. телефон")]
 		SecondaryPhone = 4
 	}
 

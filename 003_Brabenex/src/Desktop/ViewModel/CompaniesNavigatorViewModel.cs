@@ -46,18 +46,18 @@ namespace Brabenex.Desktop.ViewModel
                     RubricId = ((IRubric)e.Query.Data).RubricId,
                 };
 
-                if(e.Query.RefererInfo.RefererType == SearchQueryRefererType.RelatedCompany)
+                if(e.Query.RefererInfo.RefererType == SearchQueryRefererType.Company)
                 {
-                    statEvent.SourceType = RubricExpandedSourceType.RelatedCompanyRubric;
+                    statEvent.SourceType = RubricExpandedSourceType.Company;
                     statEvent.SourceObjectId = ((ICompany)e.Query.RefererInfo.RefererData).CompanyId;
                 }
-                else if(e.Query.RefererInfo.RefererType == SearchQueryRefererType.RelatedCompanySearch)
+                else if(e.Query.RefererInfo.RefererType == SearchQueryRefererType.Search)
                 {
-                    statEvent.SourceType = RubricExpandedSourceType.RelatedCompanySearchRubric;
+                    statEvent.SourceType = RubricExpandedSourceType.Search;
                 }
-                else if(e.Query.RefererInfo.RefererType == SearchQueryRefererType.RubricTree)
+                else if(e.Query.RefererInfo.RefererType == SearchQueryRefererType.CompanyRubricNavigator)
                 {
-                    statEvent.SourceType = RubricExpandedSourceType.AllRubricsTree;
+                    statEvent.SourceType = RubricExpandedSourceType.CompanyRubricNavigator;
                 }
                 else
                 {

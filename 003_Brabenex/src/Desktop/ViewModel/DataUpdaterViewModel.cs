@@ -7,7 +7,6 @@ namespace Brabenex.Desktop.ViewModel
     using Brabenex.Desktop.ConfigSections;
     using Brabenex.Desktop.Data;
     using Brabenex.Diagnostics;
-    using Brabenex.SL.Tasks;
     using Brabenex.View;
     using System.Timers;
 
@@ -80,7 +79,7 @@ namespace Brabenex.Desktop.ViewModel
             {
                 // Only the Downloading stage counts as in progress. Fetching and processing the
                 // update list do not.
-                return !IsCompleted && ProcessingState == DataUpdaterProgressState.Downloading;
+                return !IsCompleted && ProcessingState == DataUpdaterProgressState.DownloadingPackages;
             }
         }
 
@@ -149,7 +148,7 @@ namespace Brabenex.Desktop.ViewModel
                 {
                     // Restart applies downloaded data, so it is offered only after a fully
                     // successful update.
-                    return this.IsCompleted && this.ResultType == DataUpdateResultType.Completed;
+                    return this.IsCompleted && this.ResultType == DataUpdateResultType.Success;
                 }
             );
 
@@ -164,7 +163,7 @@ namespace Brabenex.Desktop.ViewModel
                     // UnhandledError allows hiding only after completion. NotCompleted, Completed
                     // and UpdateCanceled allow it whenever ResultType holds them, and ResultType
                     // is null while an update runs.
-                    return (this.IsCompleted && this.ResultType == DataUpdateResultType.UnhandledError) || this.ResultType == DataUpdateResultType.NotCompleted || this.ResultType == DataUpdateResultType.Completed || this.ResultType == DataUpdateResultType.UpdateCanceled;
+                    return (this.IsCompleted && this.ResultType == DataUpdateResultType.Error) || this.ResultType == DataUpdateResultType.NotConfigured || this.ResultType == DataUpdateResultType.Success || this.ResultType == DataUpdateResultType.Canceled;
                 }
             );
 
@@ -182,7 +181,7 @@ namespace Brabenex.Desktop.ViewModel
                 {
                     // The log can be opened only when the logger writes to a text file and the
                     // update ended with an error.
-                    return this.dataUpdater.Logger is TextFileLogger && this.IsCompleted && this.ResultType == DataUpdateResultType.UnhandledError;
+                    return this.dataUpdater.Logger is TextFileLogger && this.IsCompleted && this.ResultType == DataUpdateResultType.Error;
                 }
             );
 
@@ -195,7 +194,7 @@ namespace Brabenex.Desktop.ViewModel
                 {
                     // Retry is offered only after an error or a cancellation. A successful or
                     // unnecessary update cannot be repeated from here.
-                    return this.IsCompleted && (this.ResultType == DataUpdateResultType.UnhandledError || this.ResultType == DataUpdateResultType.UpdateCanceled);
+                    return this.IsCompleted && (this.ResultType == DataUpdateResultType.Error || this.ResultType == DataUpdateResultType.Canceled);
                 }
             );
 
@@ -291,9 +290,9 @@ namespace Brabenex.Desktop.ViewModel
             // success (restart to apply), an error, or a required application update. Cancel,
             // not-configured and not-necessary results leave it hidden.
             if (!this.IsVisible && (
-                this.ResultType == DataUpdateResultType.Completed
-                    || this.ResultType == DataUpdateResultType.UnhandledError
-                    || this.ResultType == DataUpdateResultType.ApplicationUpdateRequired))
+                this.ResultType == DataUpdateResultType.Success
+                    || this.ResultType == DataUpdateResultType.Error
+                    || this.ResultType == DataUpdateResultType.NeedNewSWVersion))
             {
                 this.IsVisible = true;
                 this.RaisePropertyChanged(() => this.IsVisible);
@@ -309,7 +308,7 @@ namespace Brabenex.Desktop.ViewModel
 
             // The auto-hide runs only when the window is already visible and no update was needed.
             // Interval 10000 ms hides it after 10 seconds.
-            if (this.IsVisible && this.ResultType == DataUpdateResultType.NotNecessary)
+            if (this.IsVisible && this.ResultType == DataUpdateResultType.NotNeeded)
             {
                 this.autoHideTimer.Interval = 10000;
                 this.autoHideTimer.Start();
@@ -317,7 +316,7 @@ namespace Brabenex.Desktop.ViewModel
 
             // Every result other than a successful data update asks the force-updates view model
             // whether to show itself, including NotNecessary and UpdateCanceled.
-            if (this.ResultType != DataUpdateResultType.Completed)
+            if (this.ResultType != DataUpdateResultType.Success)
             {
                 ForceUpdatesViewModel viewModel = ViewModelLocator.NewForceUpdates();
 
@@ -337,7 +336,7 @@ namespace Brabenex.Desktop.ViewModel
 
             // The window is shown only on the transition into Downloading. Later progress events
             // in the same state do not reopen a window the user has hidden.
-            if (this.ProcessingState != e.State && e.State == DataUpdaterProgressState.Downloading)
+            if (this.ProcessingState != e.State && e.State == DataUpdaterProgressState.DownloadingPackages)
             {
                 this.IsVisible = true;
             }
@@ -359,13 +358,13 @@ namespace Brabenex.Desktop.ViewModel
                 {
                     switch (this.ProcessingState)
                     {
-                        case DataUpdaterProgressState.DownloadingList:
+                        case DataUpdaterProgressState.DownloadingIndex:
                             res = "Получение информации об обновлениях...";
                             break;
-                        case DataUpdaterProgressState.ProccessingList:
+                        case DataUpdaterProgressState.CheckingUpdates:
                             res = "Определение файлов для загрузки...";
                             break;
-                        case DataUpdaterProgressState.Downloading:
+                        case DataUpdaterProgressState.DownloadingPackages:
                             res = string.Format("Загрузка обновлений ({0})...", this.DownloadSize);
                             break;
                         default:
@@ -379,22 +378,22 @@ namespace Brabenex.Desktop.ViewModel
                 {
                     switch (this.ResultType.Value)
                     {
-                        case DataUpdateResultType.UpdateCanceled:
+                        case DataUpdateResultType.Canceled:
                             res = "Обновление данных отменено.";
                             break;
-                        case DataUpdateResultType.UnhandledError:
+                        case DataUpdateResultType.Error:
                             res = "Возникла ошибка при обновлении данных.";
                             break;
-                        case DataUpdateResultType.ApplicationUpdateRequired:
+                        case DataUpdateResultType.NeedNewSWVersion:
                             res = "Необходимо обновить версию приложения.";
                             break;
-                        case DataUpdateResultType.NotCompleted:
+                        case DataUpdateResultType.NotConfigured:
                             res = "Обновление данных не настроено.";
                             break;
-                        case DataUpdateResultType.NotNecessary:
+                        case DataUpdateResultType.NotNeeded:
                             res = "Обновление данных не требуется";
                             break;
-                        case DataUpdateResultType.Completed:
+                        case DataUpdateResultType.Success:
                             res = "Обновление данных успешно завершено";
                             break;
                         default:

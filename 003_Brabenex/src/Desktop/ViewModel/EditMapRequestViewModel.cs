@@ -85,9 +85,9 @@ namespace Brabenex.Desktop.ViewModel
             {
                 RequestTypes = new Dictionary<MapEditRequestType, string>
                 {
-                    { MapEditRequestType.BuildingDisplayError, "Здание отображено некорректно" }, 
-                    { MapEditRequestType.WrongOrNoBuildingAddress, "Адрес здания неверен / не указан" }, 
-                    { MapEditRequestType.ObjectNotOnMap, "Отображено несуществующее здание" },
+                    { MapEditRequestType.CorrectBuildingPlacement, "Здание отображено некорректно" }, 
+                    { MapEditRequestType.CorrectBuildingAddress, "Адрес здания неверен / не указан" }, 
+                    { MapEditRequestType.RemoveBuilding, "Отображено несуществующее здание" },
                     { MapEditRequestType.Other, "Другое" },
                 };
             }
@@ -95,7 +95,7 @@ namespace Brabenex.Desktop.ViewModel
             {
                 RequestTypes = new Dictionary<MapEditRequestType, string>
                 {
-                    { MapEditRequestType.NoBuildingOnMap, "Не отображено здание" }, 
+                    { MapEditRequestType.AddBuilding, "Не отображено здание" }, 
                     { MapEditRequestType.Other, "Другое" },
                 };
             }
@@ -107,7 +107,7 @@ namespace Brabenex.Desktop.ViewModel
             // Details is required only for the wrong-address type.
             AddValidationRule(
                 "Details",
-                () => RequestType != null && RequestType.Value == MapEditRequestType.WrongOrNoBuildingAddress && string.IsNullOrEmpty(Details),
+                () => RequestType != null && RequestType.Value == MapEditRequestType.CorrectBuildingAddress && string.IsNullOrEmpty(Details),
                 "Введите правильный, по вашим данным, адрес.");
 
             SendCommand = new RelayCommand(() => { if (SendRequest()) RaiseClosed(true); });

@@ -49,23 +49,23 @@ namespace Brabenex.Desktop.ViewModel
         protected override IEnumerable<SearchItem> GetItemsByTextPattern(string textPattern)
         {
             // Building results are excluded from auto-completion.
-            return searchEngine.Search(textPattern, RequestObjectType.AllNonBuilding, new SearchSettings() { Limit = SearchItemsLimit });
+            return searchEngine.Search(textPattern, RequestObjectType.All, new SearchSettings() { Limit = SearchItemsLimit });
         }
 
         protected override void ItemSelected(SearchItem item)
         {
             switch (item.Type)
             {
-                case SearchItem.ItemType.Company:
+                case SearchItem.ItemType.Address:
                     FindCompaniesByAddress(item.Address);
                     break;
 
                 case SearchItem.ItemType.Building:
-                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.Building, ZoomMapToObjectMode.FixedZoom));
+                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.Building, ZoomMapToObjectMode.Normal));
                     break;
 
-                case SearchItem.ItemType.CompanyName:
-                    companySearch.FindCompany(item.Company, new SearchQueryRefererInfo(SearchQueryRefererType.Button, PreservedTextPattern));
+                case SearchItem.ItemType.Company:
+                    companySearch.FindCompany(item.Company, new SearchQueryRefererInfo(SearchQueryRefererType.Search, PreservedTextPattern));
                     // The buildings to zoom to are those pinned directly to the company's offices.
                     // For offices without such a building, the buildings at the office address are
                     // used, skipping those with a hidden house number. Distinct removes buildings
@@ -101,36 +101,36 @@ namespace Brabenex.Desktop.ViewModel
 
                     routeSearch.FindRoutesByStopName(item.PTStopsWithName.Name);
 
-                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.PTStopsWithName, ZoomMapToObjectMode.FixedZoom));
+                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.PTStopsWithName, ZoomMapToObjectMode.Normal));
 
                     break;
 
                 case SearchItem.ItemType.Rubric:
-                    companySearch.FindCompaniesByRubric(item.Rubric, new SearchQueryRefererInfo(SearchQueryRefererType.Button, PreservedTextPattern));
+                    companySearch.FindCompaniesByRubric(item.Rubric, new SearchQueryRefererInfo(SearchQueryRefererType.Search, PreservedTextPattern));
                     break;
 
                 case SearchItem.ItemType.Street:
-                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.Street, ZoomMapToObjectMode.FixedZoom));
+                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.Street, ZoomMapToObjectMode.Normal));
                     break;
 
-                case SearchItem.ItemType.CompaniesKeyword:
+                case SearchItem.ItemType.Companies:
                     companySearch.FindCompanies(
-                        new CompanySearchQueryInfo(CompanySearchQueryType.Keyword, new CompaniesQueryData { Text = item.Keyword, Companies = item.Companies }, new SearchQueryRefererInfo(SearchQueryRefererType.Button, PreservedTextPattern)), 
-                        showBalloon: true, 
-                        zoomToResult: true);
+                        new CompanySearchQueryInfo(CompanySearchQueryType.Text, new CompaniesQueryData { Text = item.Keyword, Companies = item.Companies }, new SearchQueryRefererInfo(SearchQueryRefererType.Search, PreservedTextPattern)), 
+                        addToHistory: true, 
+                        activateCompaniesNavigator: true);
                     break;
 
-                case SearchItem.ItemType.ActivitiesKeyword:
+                case SearchItem.ItemType.Activities:
                     activitySearch.FindActivities(
-                        new ActivitySearchQueryInfo(ActivitySearchQueryType.Keyword, 
+                        new ActivitySearchQueryInfo(ActivitySearchQueryType.Text, 
                             new ActivitiesQueryData { Text = item.Keyword, Activities = item.Activities }, 
-                            new SearchQueryRefererInfo(SearchQueryRefererType.Button, PreservedTextPattern)), 
-                        showBalloon: true, 
-                        zoomToResult: true);
+                            new SearchQueryRefererInfo(SearchQueryRefererType.Search, PreservedTextPattern)), 
+                        addToHistory: true, 
+                        activateActivitiesNavigator: true);
                     break;
 
                 case SearchItem.ItemType.MapPoint:
-                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.MapPoint, ZoomMapToObjectMode.FixedZoom));
+                    MessengerInstance.Send(new ZoomMapToObjectMessage(item.MapPoint, ZoomMapToObjectMode.Normal));
                     break;
 
                 case SearchItem.ItemType.MapRectArea:
@@ -138,11 +138,11 @@ namespace Brabenex.Desktop.ViewModel
                     break;
 
                 case SearchItem.ItemType.Activity:
-                    activitySearch.FindActivity(item.Activity, new SearchQueryRefererInfo(SearchQueryRefererType.Button, PreservedTextPattern));
+                    activitySearch.FindActivity(item.Activity, new SearchQueryRefererInfo(SearchQueryRefererType.Search, PreservedTextPattern));
                     break;
 
                 case SearchItem.ItemType.ActivityRubric:
-                    activitySearch.FindActivitiesByRubric(item.ActivityRubric, new SearchQueryRefererInfo(SearchQueryRefererType.Button, PreservedTextPattern));
+                    activitySearch.FindActivitiesByRubric(item.ActivityRubric, new SearchQueryRefererInfo(SearchQueryRefererType.Search, PreservedTextPattern));
                     break;
             }
         }
@@ -158,7 +158,7 @@ namespace Brabenex.Desktop.ViewModel
                     companySearch.FindCompaniesByAddress(address);
                 }
             }
-            MessengerInstance.Send(new ZoomMapToObjectMessage(address, ZoomMapToObjectMode.FixedZoom));
+            MessengerInstance.Send(new ZoomMapToObjectMessage(address, ZoomMapToObjectMode.Normal));
         }
     }
 }

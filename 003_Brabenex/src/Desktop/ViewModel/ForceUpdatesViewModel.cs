@@ -6,7 +6,6 @@ using Brabenex.UIVisualization;
 using GalaSoft.MvvmLight.Ioc;
 using Brabenex.Desktop.View;
 using Brabenex.Desktop.Model;
-using Brabenex.Model.NonVisualServices;
 using System.Windows.Threading;
 
 namespace Brabenex.Desktop.ViewModel

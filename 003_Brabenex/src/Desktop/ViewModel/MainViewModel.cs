@@ -127,14 +127,14 @@ namespace Brabenex.Desktop.ViewModel
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Favorite;
             }
-            else if (lastQuery.Type == ActivitySearchQueryType.ByRubric)
+            else if (lastQuery.Type == ActivitySearchQueryType.Rubric)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Rubric;
                 // The Data cast relies on ByRubric queries carrying an IActivityRubric; for
                 // company queries it must be an ICompany.
                 evt.SourceObjectId = ((IActivityRubric)lastQuery.Data).RubricId;
             }
-            else if (lastQuery.Type == ActivitySearchQueryType.ByCompany || lastQuery.Type == ActivitySearchQueryType.ByCompanyMapAd)
+            else if (lastQuery.Type == ActivitySearchQueryType.CompanyOrganized || lastQuery.Type == ActivitySearchQueryType.CompanySponsored)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Company;
                 evt.SourceObjectId = ((ICompany)lastQuery.Data).CompanyId;
@@ -147,7 +147,7 @@ namespace Brabenex.Desktop.ViewModel
             {
                 evt.SourceType = KeyObjectExpandedSourceType.HotItem;
             }
-            else if (refererInfo.RefererType == SearchQueryRefererType.StartupAdBanner)
+            else if (refererInfo.RefererType == SearchQueryRefererType.StartupAd)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.StartupAd;
             }
@@ -172,7 +172,7 @@ namespace Brabenex.Desktop.ViewModel
             };
             var lastQuery = companySearch.History.CurrentItem;
             var refererInfo = lastQuery.RefererInfo;
-            if (lastQuery.Type == CompanySearchQueryType.ByRubric)
+            if (lastQuery.Type == CompanySearchQueryType.Rubric)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Rubric;
                 evt.SourceObjectId = ((IRubric)lastQuery.Data).RubricId;
@@ -181,11 +181,11 @@ namespace Brabenex.Desktop.ViewModel
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Favorite;
             }
-            else if (refererInfo.RefererType == SearchQueryRefererType.Map)
+            else if (refererInfo.RefererType == SearchQueryRefererType.MapAdSlide)
             {
-                evt.SourceType = KeyObjectExpandedSourceType.Map;
+                evt.SourceType = KeyObjectExpandedSourceType.MapSlide;
             }
-            else if (refererInfo.RefererType == SearchQueryRefererType.Building)
+            else if (refererInfo.RefererType == SearchQueryRefererType.BuildingPopup)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Building;
                 evt.SourceObjectId = ((IBuilding)refererInfo.RefererData).BuildingId;
@@ -195,9 +195,9 @@ namespace Brabenex.Desktop.ViewModel
                 evt.SourceType = KeyObjectExpandedSourceType.Company;
                 evt.SourceObjectId = ((ICompany)refererInfo.RefererData).CompanyId;
             }
-            else if (refererInfo.RefererType == SearchQueryRefererType.CompanyOfficeBanner)
+            else if (refererInfo.RefererType == SearchQueryRefererType.MapAd)
             {
-                evt.SourceType = KeyObjectExpandedSourceType.CompanyOfficeBanner;
+                evt.SourceType = KeyObjectExpandedSourceType.MapAd;
                 // Assumes CompanyOfficeBanner referrers carry an IMapAd with a non-null office.
                 evt.SourceObjectId = ((IMapAd)refererInfo.RefererData).CompanyOffice.CompanyOfficeId;
             }
@@ -209,7 +209,7 @@ namespace Brabenex.Desktop.ViewModel
             {
                 evt.SourceType = KeyObjectExpandedSourceType.HotItem;
             }
-            else if (refererInfo.RefererType == SearchQueryRefererType.StartupAdBanner)
+            else if (refererInfo.RefererType == SearchQueryRefererType.StartupAd)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.StartupAd;
             }
@@ -271,14 +271,14 @@ namespace Brabenex.Desktop.ViewModel
                 var result = "Добавить организацию";
                 building = null;
                 address = null;
-                if (companySearch.History.CurrentItem.Type == CompanySearchQueryType.ByBuilding)
+                if (companySearch.History.CurrentItem.Type == CompanySearchQueryType.Building)
                 {
                     building = (IBuilding)companySearch.History.CurrentItem.Data;
                     // A building search also takes the building's address, so the text names the
                     // address whenever there is one.
                     address = building.Address;
                 }
-                else if (companySearch.History.CurrentItem.Type == CompanySearchQueryType.ByAddress)
+                else if (companySearch.History.CurrentItem.Type == CompanySearchQueryType.Address)
                 {
                     address = (IAddress)companySearch.History.CurrentItem.Data;
                 }
@@ -299,7 +299,7 @@ namespace Brabenex.Desktop.ViewModel
             // Raised on every search so the binding re-reads the getter and the building and
             // address fields are refreshed too.
             RaisePropertyChanged(() => AddNewCompanyRequestCommandText);
-            if (e.Query.Type == CompanySearchQueryType.ByRubric)
+            if (e.Query.Type == CompanySearchQueryType.Rubric)
             {
                 var evt = new RubricExpandedStatEvent()
                 {
@@ -337,7 +337,7 @@ namespace Brabenex.Desktop.ViewModel
             // Only company targets are handled; other object types do nothing.
             if(navParams.ObjectType == NavigateToObjectType.Company)
             {
-                companySearch.FindCompanyById(navParams.ObjectId, new SearchQueryRefererInfo(SearchQueryRefererType.StartupAdBanner, null));
+                companySearch.FindCompanyById(navParams.ObjectId, new SearchQueryRefererInfo(SearchQueryRefererType.StartupAd, null));
             }
         }
     }

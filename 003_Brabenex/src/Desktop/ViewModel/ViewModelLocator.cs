@@ -2,6 +2,7 @@ using Brabenex.Desktop.Model;
 using Brabenex.Desktop.ViewModel.Map;
 using Brabenex.ViewModel;
 using Brabenex.ViewModel.Map;
+using Brabenex.ViewModel.PT;
 using Ninject;
 using System;
 using Brabenex.Model.Data.Entities;
@@ -10,7 +11,6 @@ using Brabenex.Model.Feedback;
 using Brabenex.Model;
 using System.Windows;
 using System.Windows.Threading;
-using Brabenex.Model.NonVisualServices;
 using Brabenex.Geom;
 
 namespace Brabenex.Desktop.ViewModel

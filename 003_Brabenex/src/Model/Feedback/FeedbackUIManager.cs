@@ -25,7 +25,7 @@ namespace Brabenex.Model.Feedback
             var address = buildingOrAddress as IAddress;
             if (buildingOrAddress != null)
             {
-                var defaultOffice = ViewModelLocator.NewEditCompanyRequestOfficeDetails(viewModel);
+                var defaultOffice = ViewModelLocator.NewEditCompanyRequestOfficeDetails(viewModel, null);
                 // fill in new office's details with some data from the building
                 if (building != null)
                 {
