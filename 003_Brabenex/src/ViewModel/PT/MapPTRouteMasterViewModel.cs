@@ -10,8 +10,9 @@ namespace Brabenex.ViewModel.PT
 {
     /// <summary>
     /// The selected route master drawn on the map: a line for each of its routes and an icon for
-    /// each of its stops, in screen coordinates that follow the viewport. The selected route and
-    /// its stops are marked selected.
+    /// each of its stops, in screen coordinates of the current viewport (both lists are made anew
+    /// on each read and announced again when the viewport moves). The selected route and its
+    /// stops are marked selected.
     /// </summary>
     public class MapPTRouteMasterViewModel : ViewModelBase, IMapPTRouteMasterViewModel
     {
@@ -22,36 +23,50 @@ namespace Brabenex.ViewModel.PT
         {
             this.routeModel = routeModel;
             this.viewport = viewport;
-            Routes = new MapPTRouteViewModel[0];
-            StopIcons = new MapPTStopIconViewModel[0];
-            routeModel.RouteSelectionChanged += (s, e) => Update();
+            routeModel.RouteSelectionChanged += (s, e) => RaiseChanged();
+            viewport.PropertyChanged += (s, e) => RaiseChanged();
         }
 
-        public IEnumerable<IMapPTRouteViewModel> Routes { get; private set; }
-        public IEnumerable<IMapPTStopIconViewModel> StopIcons { get; private set; }
+        private IEnumerable<IPTRoute> SelectedRoutes
+        {
+            get
+            {
+                var routeMaster = routeModel.SelectedRouteMaster;
+                return routeMaster != null ? routeMaster.Routes.OrderBy(r => r.Index) : Enumerable.Empty<IPTRoute>();
+            }
+        }
+
+        public IEnumerable<IMapPTRouteViewModel> Routes
+        {
+            get { return SelectedRoutes.Select(r => new MapPTRouteViewModel(r, r.Equals(routeModel.SelectedRoute), viewport)); }
+        }
+
+        /// <summary>
+        /// One icon for each stop, selected when the selected route passes it.
+        /// </summary>
+        public IEnumerable<IMapPTStopIconViewModel> StopIcons
+        {
+            get
+            {
+                return SelectedRoutes.SelectMany(r => r.RouteStops)
+                                     .GroupBy(rs => rs.Stop)
+                                     .Select(g => new MapPTStopIconViewModel(g.First(), g.Any(rs => rs.Route.Equals(routeModel.SelectedRoute)), viewport));
+            }
+        }
 
         public double StrokeThickness
         {
             get { return 4; }
         }
 
-        private void Update()
+        private void RaiseChanged()
         {
-            var routeMaster = routeModel.SelectedRouteMaster;
-            var routes = routeMaster != null ? routeMaster.Routes.OrderBy(r => r.Index).ToList() : new List<IPTRoute>();
-            var selectedRoute = routeModel.SelectedRoute;
-            Routes = routes.Select(r => new MapPTRouteViewModel(r, r.Equals(selectedRoute), viewport)).ToList();
-            // One icon for each stop, selected when the selected route passes it.
-            StopIcons = routes.SelectMany(r => r.RouteStops)
-                              .GroupBy(rs => rs.Stop)
-                              .Select(g => new MapPTStopIconViewModel(g.First(), g.Any(rs => rs.Route.Equals(selectedRoute)), viewport))
-                              .ToList();
             RaisePropertyChanged(() => Routes);
             RaisePropertyChanged(() => StopIcons);
         }
     }
 
-    public class MapPTRouteViewModel : ViewModelBase, IMapPTRouteViewModel
+    public class MapPTRouteViewModel : IMapPTRouteViewModel
     {
         private readonly IMapViewport viewport;
 
@@ -60,7 +75,6 @@ namespace Brabenex.ViewModel.PT
             Route = route;
             IsSelected = isSelected;
             this.viewport = viewport;
-            viewport.PropertyChanged += (s, e) => RaisePropertyChanged(() => Points);
         }
 
         public IPTRoute Route { get; private set; }
@@ -70,18 +84,14 @@ namespace Brabenex.ViewModel.PT
         /// The roads of the route in order, each taken against its line when the route runs
         /// backward along it.
         /// </summary>
-        public IEnumerable<Geom.Point> MapPoints
+        public PointCollection Points
         {
             get
             {
-                return Route.RouteSegments.OrderBy(s => s.Index)
-                            .SelectMany(s => s.IsBackward ? s.Road.Geom.Vertices.Reverse() : s.Road.Geom.Vertices);
+                return new PointCollection(Route.RouteSegments.OrderBy(s => s.Index)
+                    .SelectMany(s => s.IsBackward ? s.Road.Geom.Vertices.Reverse() : s.Road.Geom.Vertices)
+                    .Select(p => viewport.MapToScreen(p)));
             }
-        }
-
-        public PointCollection Points
-        {
-            get { return new PointCollection(MapPoints.Select(p => viewport.MapToScreen(p))); }
         }
     }
 
@@ -94,10 +104,6 @@ namespace Brabenex.ViewModel.PT
             RouteStop = routeStop;
             IsSelected = isSelected;
             this.viewport = viewport;
-            viewport.PropertyChanged += (s, e) => {
-                RaisePropertyChanged(() => ScreenX);
-                RaisePropertyChanged(() => ScreenY);
-            };
         }
 
         public IPTRouteStop RouteStop { get; private set; }
