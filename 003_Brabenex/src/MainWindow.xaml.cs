@@ -1,6 +1,8 @@
 using System.ComponentModel;
 using System.Windows;
+using System.Windows.Controls;
 using Brabenex.Desktop.ViewModel;
+using Brabenex.UIVisualization;
 
 namespace Brabenex.Desktop
 {
@@ -17,6 +19,15 @@ namespace Brabenex.Desktop
         private void WindowClosing(object sender, CancelEventArgs e)
         {
             ((MainViewModel)DataContext).OnClosing();
+        }
+
+        /// <summary>
+        /// A navigator asks to be activated when its search has new results; its tab comes forward.
+        /// </summary>
+        private void NavigatorDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var tab = (TabItem)sender;
+            ((INotifyActivate)e.NewValue).Activated += (s, a) => tab.IsSelected = true;
         }
     }
 }
