@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Timers;
 using Brabenex.Desktop.Data;
@@ -23,6 +25,10 @@ namespace Brabenex.Desktop.Model {
                 new RemoteServerInfo("http://api.primary-stats.example/api", true),
                 new RemoteServerInfo("http://api.backup-stats.example/api", false)
             };
+            // The appSettings key desktopStatServers (URLs separated by ';', the first local) replaces these.
+            var urls = ConfigurationManager.AppSettings["desktopStatServers"];
+            if (urls != null)
+                servers = urls.Split(';').Select((url, i) => new RemoteServerInfo(url, i == 0)).ToArray();
 
             //Wait for a second before trying to connect
             timer = new Timer(1000);

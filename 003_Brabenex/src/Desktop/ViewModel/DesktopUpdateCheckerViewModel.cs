@@ -3,7 +3,9 @@ namespace Brabenex.Desktop.ViewModel
     using Brabenex.Model;
     using Brabenex.ViewModel;
     using UIVisualization;
+    using System.Configuration;
     using System.Diagnostics.CodeAnalysis;
+    using System.Linq;
 
     /// <summary>
     /// The disposable fields belong to the base class; this subclass adds none of its own to
@@ -13,9 +15,11 @@ namespace Brabenex.Desktop.ViewModel
     internal class DesktopUpdateCheckerViewModel : AppUpdateCheckerViewModel
     {
         /// <summary>
-        /// Update servers passed to the base checker; one is flagged local and the other not.
+        /// Update servers passed to the base checker; one is flagged local and the other not. The
+        /// appSettings key versionServers (URLs without http:// separated by ';', the first local)
+        /// replaces them.
         /// </summary>
-        private static readonly UpdateServerInfo[] servers = 
+        private static readonly UpdateServerInfo[] servers = ConfigurationManager.AppSettings["versionServers"]?.Split(';').Select((url, i) => new UpdateServerInfo { Url = url, IsLocal = i == 0 }).ToArray() ?? new[]
         {
             new UpdateServerInfo{Url = "upd.primary-mirror.example/Brabenex.Desktop", IsLocal = true},
             new UpdateServerInfo{Url = "upd.secondary-mirror.example/Brabenex.Desktop", IsLocal = false},

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Xml.Serialization;
 
@@ -18,7 +20,8 @@ namespace Brabenex.Model.Feedback
             public bool IsLocal;
         }
 
-        private static FeedbackServerInfo[] servers = new FeedbackServerInfo[]
+        // The appSettings key feedbackServers (URLs separated by ';', the first local) replaces these.
+        private static FeedbackServerInfo[] servers = ConfigurationManager.AppSettings["feedbackServers"]?.Split(';').Select((url, i) => new FeedbackServerInfo { Url = url, IsLocal = i == 0 }).ToArray() ?? new FeedbackServerInfo[]
         {
             new FeedbackServerInfo { Url = "http://api.feedback-local.example/api", IsLocal = true },
             new FeedbackServerInfo { Url = "http://api.feedback.example/api", IsLocal = false }
