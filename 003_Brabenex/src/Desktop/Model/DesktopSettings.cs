@@ -117,29 +117,17 @@ namespace Brabenex.Desktop.Model {
 
         const int baseYear = 2012;
         /// <summary>
-        /// Packs the date into an int: year offset in bits 0-1, month 2-5, day 6-10, hour 11-15,
-        /// minute 16-21, second 22-27. For example, 2013-03-05 10:20:30 packs to
-        /// (30&lt;&lt;22)|(20&lt;&lt;16)|(10&lt;&lt;11)|(5&lt;&lt;6)|(3&lt;&lt;2)|1.
+        /// Packs the date into an int: the seconds since the start of baseYear, read back as
+        /// unsigned, so years 2012 to 2147 fit. For example, 2012-01-02 00:01:05 packs to 86465.
         /// </summary>
         private int EncodeDate(DateTime date) {
-            var result = 0;
-            //year encoding is 2 bits
-            var year = date.Year - baseYear;
-            // Only years 2012 to 2015 fit in 2 bits; any other year is stored as 0, which reads
-            // back as DateTime.MinValue.
-            if (year < 0 || year > 3) {
+            var seconds = (date - new DateTime(baseYear, 1, 1)).Ticks / TimeSpan.TicksPerSecond;
+            // Any date out of that range is stored as 0, which reads back as DateTime.MinValue.
+            if (seconds < 0 || seconds > uint.MaxValue) {
                 return 0;
             }
-            //month, day, hour, min, sec each 4-6bits
-            var month  = date.Month;
-            var day    = date.Day;
-            var hour   = date.Hour;
-            var minute = date.Minute;
-            var second = date.Second;
-
             // Milliseconds are dropped, so a round trip loses sub-second precision.
-            result = (second << 22) | (minute << 16) | (hour << 11) | (day << 6) | (month << 2) | year;
-            return result;
+            return (int)seconds;
         }
 
         public Guid PackId {
@@ -159,15 +147,7 @@ namespace Brabenex.Desktop.Model {
             if (dateEncoded == 0) {
                 return DateTime.MinValue;
             }
-            var year   = (dateEncoded & 0x3) + baseYear;
-            var month  = (dateEncoded >> 2)  & 0xF;
-            var day    = (dateEncoded >> 6)  & 0x1F;
-            var hour   = (dateEncoded >> 11) & 0x1F;
-            var minute = (dateEncoded >> 16) & 0x3F;
-            var second = (dateEncoded >> 22) & 0x3F;
-
-            var result = new DateTime(year, month, day, hour, minute, second);
-            return result;
+            return new DateTime(baseYear, 1, 1).AddSeconds((uint)dateEncoded);
         }
 
         public DateTime StatPackRecordStarted {

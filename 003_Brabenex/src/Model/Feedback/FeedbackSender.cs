@@ -65,7 +65,7 @@ namespace Brabenex.Model.Feedback
                         serverRequest.Timeout = server.IsLocal ? 15000 : 30000;
                         try
                         {
-                            var serverResponse = (HttpWebResponse)serverRequest.GetResponse();
+                            using (var serverResponse = (HttpWebResponse)serverRequest.GetResponse())
                             if (serverResponse.StatusCode == HttpStatusCode.OK)
                             {
                                 serverInfo = server;
@@ -108,7 +108,7 @@ namespace Brabenex.Model.Feedback
                     }
                     // A non-OK status or a thrown exception here leaves Result unset and ends as
                     // Error, not as a retry on the next server.
-                    var feedbackResponse = (HttpWebResponse)feedbackRequest.GetResponse();
+                    using (var feedbackResponse = (HttpWebResponse)feedbackRequest.GetResponse())
                     if (w.CancellationPending)
                     {
                         e.Cancel = true;
@@ -129,9 +129,8 @@ namespace Brabenex.Model.Feedback
                     // calls the callback.
                     if (s == bgWorker)
                     {
-                        // Success is checked before Cancelled, so a send that finished before
-                        // cancel still counts as done.
-                        if (e.Result is bool && (bool)e.Result)
+                        // Result may be read only when the work neither failed nor was cancelled.
+                        if (e.Error == null && !e.Cancelled && e.Result is bool && (bool)e.Result)
                         {
                             UpdateState(FeedbackSenderState.Done);
                             callback(new SendFeedbackResult(true));
