@@ -17,7 +17,7 @@ namespace Brabenex.Tests.Data
             Directory.Delete(root, true);
         }
 
-        private class LocalDatabase : ILocalDatabaseInfo
+        internal class LocalDatabase : ILocalDatabaseInfo
         {
             public int SnapshotId { get { return 1; } }
             public int UpdateNo { get { return 0; } }
