@@ -34,7 +34,7 @@ namespace Brabenex.Desktop
             ViewModelLocator.Kernel.Get<IDataUpdatesObserver>();
             MainWindow = window;
             window.Show();
-            ShowStartupAd();
+            ShowStartupAd((MainViewModel)window.DataContext);
         }
 
         private static DataFileException FindDataFileException(Exception ex)
@@ -47,12 +47,12 @@ namespace Brabenex.Desktop
             return null;
         }
 
-        private static void ShowStartupAd()
+        private static void ShowStartupAd(MainViewModel main)
         {
             // A click on an ad that leads to a company or an activity closes the ad with true.
             var startupAd = ViewModelLocator.NewStartupAd();
             if (startupAd.HasAd && ViewModelLocator.Kernel.Get<IDialogService>().ShowDialog(startupAd) == true) {
-                ViewModelLocator.Kernel.Get<MainViewModel>().NavigateToObjectByStartupAd(new NavigateToObjectParams(startupAd.Ad));
+                main.NavigateToObjectByStartupAd(new NavigateToObjectParams(startupAd.Ad));
             }
         }
     }
