@@ -39,10 +39,7 @@ namespace Brabenex.View.Map.Rendering
 
         public float GetRoadWidth(IRoad road, float zoom)
         {
-            ScaledFloat width;
-            if (!Settings.RoadWidthByType.TryGetValue(road.RoadType, out width))
-                width = MapRendererSettings.DefaultRoadWidth;
-            return width.ValueAtZoom(zoom);
+            return Settings.GetRoadWidth(road.RoadType).ValueAtZoom(zoom);
         }
 
         public float GetRoadBorderWidthPercent(IRoad road, float zoom)

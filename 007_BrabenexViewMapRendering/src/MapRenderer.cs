@@ -392,7 +392,7 @@ namespace Brabenex.View.Map.Rendering {
             bool visible = false;
             bool border = false;
 
-            ScaledFloat scaledLineWidth = settings.RoadWidthByType.ContainsKey(road.RoadType) ? settings.RoadWidthByType[road.RoadType] : MapRendererSettings.DefaultRoadWidth;
+            ScaledFloat scaledLineWidth = settings.GetRoadWidth(road.RoadType);
 
             Color actualColor = Color.Empty;
             // Each road type sets visibility, border and colour from the zoom level. Types not
@@ -1192,7 +1192,7 @@ namespace Brabenex.View.Map.Rendering {
                     if(road.Equals(ignoreMapObject)) {
                         continue;
                     }
-                    float width = (settings.RoadWidthByType.ContainsKey(road.RoadType) ? settings.RoadWidthByType[road.RoadType] : MapRendererSettings.DefaultRoadWidth).ValueInWorldUnits(res);
+                    float width = settings.GetRoadWidth(road.RoadType).ValueInWorldUnits(res);
                     // The hit tolerance equals the drawn road width in world units.
                     if(road.Geom.IsWithinRaduis(location, width)) {
                         return road;

@@ -118,6 +118,15 @@ namespace Brabenex.View.Map.Rendering
                                                                        };
 
         /// <summary>
+        /// The width curve of a road type, or DefaultRoadWidth for a type the table lacks.
+        /// </summary>
+        public ScaledFloat GetRoadWidth(RoadType roadType)
+        {
+            ScaledFloat width;
+            return RoadWidthByType.TryGetValue(roadType, out width) ? width : DefaultRoadWidth;
+        }
+
+        /// <summary>
         /// Zoom pairs with a repeated width at 15 and 16, holding the selection outline at 3 across
         /// that range before it doubles at 17.
         /// </summary>
