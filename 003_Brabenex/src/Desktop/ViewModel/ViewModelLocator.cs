@@ -25,7 +25,7 @@ namespace Brabenex.Desktop.ViewModel
         private static IKernel kernel;
         static ViewModelLocator()
         {
-            kernel = new StandardKernel(new DefaultModule()); 
+            kernel = new StandardKernel(new NinjectSettings { DefaultScopeCallback = Ninject.Infrastructure.StandardScopeCallbacks.Singleton }, new DefaultModule());
         }
 
         public Database Db 
