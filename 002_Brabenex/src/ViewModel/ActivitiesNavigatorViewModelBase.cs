@@ -55,7 +55,8 @@ namespace Brabenex.ViewModel
                 delegate(ICompany company)
                 {
                     companySearch.FindCompany(company, new SearchQueryRefererInfo(SearchQueryRefererType.Activity));
-                }
+                },
+                keepTargetAlive: true
             );
 			NavigateToActivityPlaceCommand = new RelayCommand<IActivityPlace>(
 				delegate(IActivityPlace place)
@@ -66,7 +67,8 @@ namespace Brabenex.ViewModel
 						MessengerInstance.Send<ZoomMapToObjectMessage>(new ZoomMapToObjectMessage(place.Building));
 					else if (place.Point != null)
 						MessengerInstance.Send<ZoomMapToObjectMessage>(new ZoomMapToObjectMessage(place.Point));
-				}
+				},
+				keepTargetAlive: true
 			);
             // Paging continues from the number of items already shown, e.g. 20 shown with a page
             // size of 20 adds results 21 to 40.
@@ -83,7 +85,8 @@ namespace Brabenex.ViewModel
                     // Reads queryResult, which is only set by a search result, so until the first
                     // result arrives this would throw.
                     return Activities.Count < queryResult.Count;
-                });
+                },
+                keepTargetAlive: true);
 
 			// Runs last, after the handler is attached, so a result raised during the call still
 			// reaches this navigator.

@@ -42,7 +42,7 @@ namespace Brabenex.ViewModel
 			// The referer records this activity as the source of the rubric search.
 			navigateToRubricCommand = new GalaSoft.MvvmLight.Command.RelayCommand<IActivityRubric>(rubric => {
 				search.FindActivitiesByRubric(rubric, new Model.Search.SearchQueryRefererInfo(Model.Search.SearchQueryRefererType.Activity, this.activity));
-			});
+			}, keepTargetAlive: true);
 			// Going through the property means an item created expanded already sends
 			// ActivityExpandedMessage during construction.
 			IsExpanded = isExpanded;

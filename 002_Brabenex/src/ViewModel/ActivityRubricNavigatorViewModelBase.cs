@@ -34,7 +34,7 @@ namespace Brabenex.ViewModel
 			FindActivitiesByRubricCommand = new RelayCommand<IActivityRubric>(r =>
 			{
 				activitySearch.FindActivitiesByRubric(r, SearchQueryRefererInfo.ActivityRubricNavigator);
-			});
+			}, keepTargetAlive: true);
 		}
 
 		public virtual IActivityRubric OnCreateItem(IActivityRubric rubric) { return rubric; }

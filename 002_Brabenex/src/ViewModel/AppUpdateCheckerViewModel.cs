@@ -63,9 +63,9 @@ namespace Brabenex.ViewModel
 			                                    	{
 			                                    		ShowInfo = false;
 														RaisePropertyChanged(() => ShowInfo);
-			                                    	});
+			                                    	}, keepTargetAlive: true);
 
-			ShowDetailsCommand = new RelayCommand(HandleShowDetails, () => !string.IsNullOrEmpty(detailsLink));
+			ShowDetailsCommand = new RelayCommand(HandleShowDetails, () => !string.IsNullOrEmpty(detailsLink), keepTargetAlive: true);
 			DoUpdateCommand = new RelayCommand(HandleDoUpdate);
 
 			CheckUpdatesAsync();

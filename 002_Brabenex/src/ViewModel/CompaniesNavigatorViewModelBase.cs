@@ -61,7 +61,8 @@ namespace Brabenex.ViewModel
 					// Keeps the command disabled for companies with no organized activities, so an
 					// empty search is never started.
 					return company.OrganizedActivityCount > 0;
-				}
+				},
+				keepTargetAlive: true
 			);
 			ShowCompanySponsoredActivitiesCommand = new RelayCommand<ICompany>(
 				delegate (ICompany company)
@@ -71,7 +72,8 @@ namespace Brabenex.ViewModel
 				delegate(ICompany company)
 				{
 					return company.SponsoredActivityCount > 0;
-				}
+				},
+				keepTargetAlive: true
 			);
 
 			// Any request to move to a company brings this navigator forward, without changing its

@@ -101,7 +101,7 @@ namespace Brabenex.ViewModel
             () => 
             { 
                 return this.HasOtherOffices && !this.AreAllOfficesShown; 
-            });
+            }, keepTargetAlive: true);
             this.HideAllOfficesCommand = new RelayCommand(() => 
             { 
                 this.AreAllOfficesShown = false; 
@@ -109,16 +109,16 @@ namespace Brabenex.ViewModel
             () => 
             { 
                 return this.HasOtherOffices && this.AreAllOfficesShown; 
-            });
+            }, keepTargetAlive: true);
             this.ShowChmArticleCommand = new RelayCommand(() => 
             { 
                 CompanyArticleViewer.ShowChmArticle(company, false);
-            });
+            }, keepTargetAlive: true);
             this.NavigateToRubricCommand = new RelayCommand<IRubric>(rubric => 
             {
                 var referrer = new SearchQueryRefererInfo(SearchQueryRefererType.Company, this.Company);
                 companySearch.FindCompaniesByRubric(rubric, referrer); 
-            });
+            }, keepTargetAlive: true);
         }
 
         public bool HasAdditionalInformation

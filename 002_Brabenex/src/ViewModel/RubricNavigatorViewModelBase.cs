@@ -32,9 +32,9 @@ namespace Brabenex.ViewModel {
         () => {
           FilterText = "";
         },
-        () => { return !String.IsNullOrEmpty(FilterText); });
+        () => { return !String.IsNullOrEmpty(FilterText); }, keepTargetAlive: true);
       FindCompaniesByRubricCommand = new GalaSoft.MvvmLight.Command.RelayCommand<IRubric>(
-        (IRubric rubric) => { companySearch.FindCompaniesByRubric(rubric, SearchQueryRefererInfo.CompanyRubricNavigator); });
+        (IRubric rubric) => { companySearch.FindCompaniesByRubric(rubric, SearchQueryRefererInfo.CompanyRubricNavigator); }, keepTargetAlive: true);
       // Assigned before Rubrics is set, so it starts as null until a derived class assigns
       // Rubrics.
       FilteredRubrics = Rubrics;

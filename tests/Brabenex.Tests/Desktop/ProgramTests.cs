@@ -90,6 +90,20 @@ namespace Brabenex.Tests.Desktop
         }
 
         [Fact]
+        public void CommandsOverClosuresStillRunAfterAGarbageCollection()
+        {
+            var companies = new CompaniesNavigatorViewModel(companySearch, null, activitySearch, null);
+            var activities = new ActivitiesNavigatorViewModel(activitySearch, companySearch);
+            var mayak = db.CompaniesRepo.GetCompanyById(MayakId);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            Assert.True(companies.ShowCompanyOrganizedActivitiesCommand.CanExecute(mayak));
+            companies.ShowCompanyOrganizedActivitiesCommand.Execute(mayak);
+            Assert.Equal(3, activities.Activities.Count);
+        }
+
+        [Fact]
         public void NavigatorsShowActivitiesAndRoutesAndTheMapDrawsTheChosenRouteMaster()
         {
             var activities = new ActivitiesNavigatorViewModel(activitySearch, companySearch);

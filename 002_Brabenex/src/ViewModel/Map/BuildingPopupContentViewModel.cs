@@ -75,10 +75,10 @@ namespace Brabenex.ViewModel.Map
 
             FindCompaniesByMapObjectCommand = new RelayCommand(() =>
                         companySearch.FindCompaniesByBuilding(Building, new SearchQueryRefererInfo(SearchQueryRefererType.BuildingPopup, building)),
-                        () => BuildingCompanyCount > 0);
+                        () => BuildingCompanyCount > 0, keepTargetAlive: true);
 
             MoveToCompanyCommand = new RelayCommand<ICompany>(
-                                    (company) => MessengerInstance.Send(new MoveToCompanyMessage(company)));
+                                    (company) => MessengerInstance.Send(new MoveToCompanyMessage(company)), keepTargetAlive: true);
 
             companySearch.NewSearchResult += (s, e) => { UpdateActiveCompanies(); };
         }

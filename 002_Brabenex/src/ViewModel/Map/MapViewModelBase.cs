@@ -48,7 +48,7 @@ namespace Brabenex.ViewModel.Map {
 			});			
 			this.SelectRequestedObjectCommand = new RelayCommand<object>(this.SelectRequestedObject, (obj) => {
 				return this.requestMapLocationMsg != null && this.requestMapLocationMsg.ShowPopup;
-			});
+			}, keepTargetAlive: true);
 			this.SelectedMapObjects = new ObservableCollection<IMapObject>();
 			this.MapPopups = new ObservableCollection<MapPopupContainerViewModel>();
 			this.MapIcons = new ObservableCollection<MapIconViewModel>();
@@ -60,7 +60,7 @@ namespace Brabenex.ViewModel.Map {
 			this.PublicMapCommandText = "Открыть в Google Maps";
 			this.CancelRequestMapLocationCommand = new RelayCommand(() => {
 				this.CancelMapLocationRequest();
-			});
+			}, keepTargetAlive: true);
 			MessengerInstance.Register<ZoomMapToObjectMessage>(this, msg => {
 				Activate();
 				ZoomToObject(msg);
@@ -111,7 +111,7 @@ namespace Brabenex.ViewModel.Map {
 				foreach (var popup in this.MapAds.ToList())
 					this.MapAds.Remove(popup);
 				this.MapAdsVisible = false;
-			}, () => MapAdsVisible);
+			}, () => MapAdsVisible, keepTargetAlive: true);
 		}
 
 		private void ShowRectArea(Extents extents) {

@@ -31,7 +31,7 @@ namespace Brabenex.ViewModel.Map
         RouteCount = session.PTRepo.GetRoutesByStop(stop).Count();
 
       FindRoutesByStopCommand = new RelayCommand(() =>
-        routeSearch.FindRoutesByStop(Stop)
+        routeSearch.FindRoutesByStop(Stop), keepTargetAlive: true
       );
     }
 

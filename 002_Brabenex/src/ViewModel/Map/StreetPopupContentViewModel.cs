@@ -38,9 +38,9 @@ namespace Brabenex.ViewModel.Map
                     b.Address != null && b.Address.Street.Name == streetName);
             }
 
-            FindCompaniesByMapObjectCommand = new RelayCommand(() => companySearch.FindCompaniesByStreet(Street));
+            FindCompaniesByMapObjectCommand = new RelayCommand(() => companySearch.FindCompaniesByStreet(Street), keepTargetAlive: true);
 
-            ShowStreetBuildingsCommand = new RelayCommand(() => MessengerInstance.Send(new ShowStreetBuildingsMessage(Street)));
+            ShowStreetBuildingsCommand = new RelayCommand(() => MessengerInstance.Send(new ShowStreetBuildingsMessage(Street)), keepTargetAlive: true);
         }
 
         public bool StreetHasAnyBuildings

@@ -29,7 +29,8 @@ namespace Brabenex.Desktop.ViewModel
                 company =>
                 {
                     feedbackUIManager.ShowEditCompanyRequestForm(company);
-                }
+                },
+                keepTargetAlive: true
             );
         }
 

@@ -149,7 +149,8 @@ namespace Brabenex.Desktop.ViewModel
                     // Restart applies downloaded data, so it is offered only after a fully
                     // successful update.
                     return this.IsCompleted && this.ResultType == DataUpdateResultType.Success;
-                }
+                },
+                keepTargetAlive: true
             );
 
             this.HideCommand = new RelayCommand(
@@ -164,7 +165,8 @@ namespace Brabenex.Desktop.ViewModel
                     // and UpdateCanceled allow it whenever ResultType holds them, and ResultType
                     // is null while an update runs.
                     return (this.IsCompleted && this.ResultType == DataUpdateResultType.Error) || this.ResultType == DataUpdateResultType.NotConfigured || this.ResultType == DataUpdateResultType.Success || this.ResultType == DataUpdateResultType.Canceled;
-                }
+                },
+                keepTargetAlive: true
             );
 
             this.ShowLogCommand = new RelayCommand(
@@ -182,7 +184,8 @@ namespace Brabenex.Desktop.ViewModel
                     // The log can be opened only when the logger writes to a text file and the
                     // update ended with an error.
                     return this.dataUpdater.Logger is TextFileLogger && this.IsCompleted && this.ResultType == DataUpdateResultType.Error;
-                }
+                },
+                keepTargetAlive: true
             );
 
             this.RepeatCommand = new RelayCommand(
@@ -195,7 +198,8 @@ namespace Brabenex.Desktop.ViewModel
                     // Retry is offered only after an error or a cancellation. A successful or
                     // unnecessary update cannot be repeated from here.
                     return this.IsCompleted && (this.ResultType == DataUpdateResultType.Error || this.ResultType == DataUpdateResultType.Canceled);
-                }
+                },
+                keepTargetAlive: true
             );
 
             this.CancelCommand = new RelayCommand(
@@ -211,7 +215,8 @@ namespace Brabenex.Desktop.ViewModel
                     // Cancel is available only while the updater is busy and no cancellation has
                     // been requested yet.
                     return this.dataUpdater.IsBusy && !dataUpdater.CancelationPending;
-                }
+                },
+                keepTargetAlive: true
             );
 
             this.dataUpdater.ProgressChanged += this.ProgressChanged;

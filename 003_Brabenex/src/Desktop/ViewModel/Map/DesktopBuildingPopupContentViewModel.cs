@@ -15,10 +15,10 @@ namespace Brabenex.Desktop.ViewModel.Map
         public DesktopBuildingPopupContentViewModel(IBuilding building, ICompanySearch companySearch, IDataService dataService, IFeedbackUIManager feedbackUIManager)
             : base(building, companySearch, dataService)
         {
-            EditBuildingCommand = new RelayCommand (() => feedbackUIManager.ShowEditBuildingRequestForm (Building));
+            EditBuildingCommand = new RelayCommand (() => feedbackUIManager.ShowEditBuildingRequestForm (Building), keepTargetAlive: true);
             // Adding a company is allowed only for a building with no companies, matching
             // ShowAddCompanyLink.
-            AddCompanyCommand = new RelayCommand(() => feedbackUIManager.ShowAddNewCompanyRequestForm(Building), () => BuildingCompanyCount == 0);
+            AddCompanyCommand = new RelayCommand(() => feedbackUIManager.ShowAddNewCompanyRequestForm(Building), () => BuildingCompanyCount == 0, keepTargetAlive: true);
         }
 
         public override bool ShowAddCompanyLink
