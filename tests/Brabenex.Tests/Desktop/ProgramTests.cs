@@ -116,7 +116,7 @@ namespace Brabenex.Tests.Desktop
             var routes = new PTRoutesNavigatorViewModel(routeSearch, routeModel, new RouteSearchHistoryNavigatorViewModel(routeSearch));
             var map = new MapPTRouteMasterViewModel(routeModel, viewport);
 
-            routeSearch.FindAll();
+            // The navigator opens on all the city's routes.
             var routeMaster = routes.Routes.Single();
             Assert.Equal(RouteRef, routeMaster.Ref);
             // The route lines hold WPF point collections, which cannot be made here; the stops show

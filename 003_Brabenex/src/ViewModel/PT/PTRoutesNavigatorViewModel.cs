@@ -28,6 +28,8 @@ namespace Brabenex.ViewModel.PT
             ShowRouteMasterCommand = new RelayCommand<IPTRouteMaster>(routeModel.SelectRouteMaster);
             ShowRouteCommand = new RelayCommand<IPTRoute>(routeModel.SelectRoute);
             ShowRouteStopCommand = new RelayCommand<IPTRouteStop>(routeModel.SelectRouteStop);
+            // Opens on the list of all lines, without bringing the routes tab forward.
+            routeSearch.FindRoutes(new RouteSearchQueryInfo(RouteSearchQueryType.All, null, null), true, false);
         }
 
         public event EventHandler Activated;
