@@ -262,7 +262,7 @@ namespace Brabenex.Model
         private bool TryParseRangePrefix2()
         {
             // Only consumes the closing word of a range. The date after it is read by the caller.
-            return this.TryParsePattern(@"\s*\b(до|по|-|\u2013)\b\s*").Success;
+            return this.TryParsePattern(@"\s*(\b(до|по)\b|-|\u2013)\s*").Success;
         }
 
         private System.Nullable<int> TryParseMonth()
@@ -273,7 +273,7 @@ namespace Brabenex.Model
                 // Every alternative in the pattern is at least three letters long, so Substring(0,
                 // 3) is safe. May forms start with "мая" or "май", which is why there are two
                 // cases.
-                switch (match.Groups[1].Value.Substring(0, 3))
+                switch (match.Groups[1].Value.Substring(0, 3).ToLowerInvariant())
                 {
                     case "янв":
                         return 1;

@@ -18,7 +18,9 @@ namespace Brabenex.Desktop.Data
 
             var streamWriter = new XmlSerializer(typeof(DataUpdatesInfo));
             using (response)
+            {
                 return (DataUpdatesInfo)streamWriter.Deserialize(stream);
+            }
         }
 
         public Stream GetInstallerStream(string serverUrl, string version)

@@ -8,11 +8,11 @@ namespace Brabenex.Desktop.Stat
     {
         /// <summary>
         /// Returns a new array on every call. The first entry is marked local and the second
-        /// remote. The appSettings key statReportServers (upload URLs separated by ';', the first
-        /// local, the others remote) replaces the named servers.
+        /// remote.
         /// </summary>
         public StatServerInfo[] GetStatServers(bool enabledOnly)
         {
+            // The appSettings key statReportServers (upload URLs separated by ';', the first local) replaces the servers below.
             var urls = ConfigurationManager.AppSettings["statReportServers"];
             if (urls != null)
                 return urls.Split(';').Select((url, i) => new StatServerInfo { UploadUrl = url, IsLocal = i == 0, IsEnabled = true }).ToArray();

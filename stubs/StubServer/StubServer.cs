@@ -79,11 +79,17 @@ namespace Brabenex.Stubs
                     return;
                 }
                 try {
-                    Answer(context);
+                    try {
+                        Answer(context);
+                    } catch (Exception) {
+                        context.Response.StatusCode = 500;
+                    }
+                    context.Response.Close();
                 } catch (Exception) {
-                    context.Response.StatusCode = 500;
+                    // The client hung up after the headers were sent: drop its connection and go
+                    // on serving.
+                    context.Response.Abort();
                 }
-                context.Response.Close();
             }
         }
 

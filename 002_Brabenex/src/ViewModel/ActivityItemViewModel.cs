@@ -29,7 +29,7 @@ namespace Brabenex.ViewModel
 			// This and the organizer and sponsor queries are deferred. They run again on every
 			// enumeration, including each Count() in OrganizersPrefix.
 			rubricsSorted = activity.Rubrics.OrderBy(r => r.Name);
-			contacts = new ContactsViewModel(this, activity.Contacts, hidePhones);
+			contacts = new ContactsViewModel(activity, activity.Contacts, hidePhones);
 			dateTextHelper = Model.Data.Entities.ActivityHelper.GetDateTextHelper(activity);
 			organizers = activity.ActivityCompanies.Where(ac => ac.CompanyRole == ActivityCompanyRole.Organizer).
 				Select(ac => ac.Company).OrderBy(c => c.Name);

@@ -59,7 +59,7 @@ namespace Brabenex.ViewModel {
     public RelayCommand GoForwardCommand { get; private set; }
 
     /// <summary>
-    /// A NoOp query is shown only when the history holds more than one entry.
+    /// A Start query is shown only when the history holds more than one entry.
     /// </summary>
     public bool QueryIsVisible { get { return CurrentItem != null && CurrentItem.ToString() != "" && (CurrentItem.Type != CompanySearchQueryType.Start || searchHistory.Items.Count > 1); } }
 

@@ -139,7 +139,7 @@ namespace Brabenex.ViewModel {
             return "остановка";
           case SearchItem.ItemType.RouteMaster:
             return "маршрутное такси";
-          // элементы типа CompanyOrgList и ActivityList не имеют текста типа элемента
+          // элементы типа Companies и Activities не имеют текста типа элемента
           case SearchItem.ItemType.Companies:
           case SearchItem.ItemType.Activities:
             return "";

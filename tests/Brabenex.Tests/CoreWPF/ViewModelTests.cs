@@ -7,6 +7,8 @@ using Brabenex.Model.Search;
 using Brabenex.Tests.Data;
 using Brabenex.ViewModel;
 using Brabenex.ViewModel.Map;
+using Brabenex.ViewModel.Messages;
+using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 using static Brabenex.Tests.DesktopModel.SampleCity;
 
@@ -55,11 +57,21 @@ namespace Brabenex.Tests.CoreWPF
             pharmacy.ShowAllOfficesCommand.Execute(null);
             Assert.Equal(2, pharmacy.Offices.Count());
 
+            HiddenContactsAreShownMessage shown = null;
+            Messenger.Default.Register<HiddenContactsAreShownMessage>(this, m => shown = m);
             var contacts = navigator.Companies.Single(c => c.Company.Name == Bank).Contacts;
             Assert.True(contacts.ArePhonesHidden);
             Assert.Equal("22-33...", contacts.FirstPhonePart);
             contacts.ShowPhonesCommand.Execute(null);
             Assert.False(contacts.ArePhonesHidden);
+            Assert.Equal(BankId, shown.ObjectId);
+
+            // An activity's contacts name the activity.
+            var concert = new ActivityItemViewModel(null, db.ActivitiesRepo.GetActivityById(ConcertId), false, true, new ActivitySearch(db));
+            concert.Contacts.ShowPhonesCommand.Execute(null);
+            Messenger.Default.Unregister(this);
+            Assert.False(shown.IsCompany);
+            Assert.Equal(ConcertId, shown.ObjectId);
         }
 
         [Fact]
@@ -82,7 +94,6 @@ namespace Brabenex.Tests.CoreWPF
             var wrapper = new ExternalUrlWrapper();
             var escaped = Uri.EscapeDataString("http://site.example/");
             Assert.Equal("http://redirect.example/extlink.php?url=" + escaped + "&src=test", wrapper.WrapExternalUrl("site.example", UrlDestType.Internet, "test"));
-            Assert.Equal("http://redirect.example/extlink.php?url=" + escaped + "&src=test", wrapper.WrapExternalUrl("site.example", UrlDestType.InternetAndLocal, "test"));
             Assert.Equal("http://ads-redirect.example/extlink.php?url=" + escaped + "&src=test", wrapper.WrapExternalUrl("site.example", UrlDestType.Ad, "test"));
             Assert.Equal(escaped, wrapper.WrapExternalUrl("site.example", UrlDestType.LocalNet, "test"));
             Assert.Contains(Uri.EscapeDataString("xn--80aswg.example"), wrapper.WrapExternalUrl("сайт.example", UrlDestType.Internet, "test"));

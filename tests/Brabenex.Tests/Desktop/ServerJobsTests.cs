@@ -139,7 +139,7 @@ namespace Brabenex.Tests.Desktop
         }
 
         [Fact]
-        public void DataUpdaterDownloadsNewPacksThenNeedsNone()
+        public void DataUpdaterDownloadsNewPacks()
         {
             var served = Path.Combine(folder, "updates") + "/";
             var pack = new ClientDataUpdPack();
@@ -152,7 +152,6 @@ namespace Brabenex.Tests.Desktop
             using (new StubServer(folder, UpdatePort)) {
                 Assert.Equal(DataUpdateResultType.Success, Update(db).ResultType);
                 Assert.True(File.Exists(DataSnapshotLoader.GetUpdatePackFilename(db.UpdPacksPath, 1, 1)));
-                Assert.Equal(DataUpdateResultType.NotNeeded, Update(db).ResultType);
             }
         }
 

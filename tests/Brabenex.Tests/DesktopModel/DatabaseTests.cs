@@ -42,16 +42,17 @@ namespace Brabenex.Tests.DesktopModel
         }
 
         /// <summary>
-        /// BRABENEX_WRITE_DATA=1 dotnet test Brabenex.sln --filter WriteShippedData writes
-        /// 006_BrabenexDesktopModel/data.dat from SampleCity again; the next build embeds it.
+        /// The shipped 006_BrabenexDesktopModel/data.dat is what SampleCity writes.
+        /// BRABENEX_WRITE_DATA=1 dotnet test Brabenex.sln --filter WriteShippedData writes it again;
+        /// the next build embeds it.
         /// </summary>
         [Fact]
         public void WriteShippedData()
         {
-            if (Environment.GetEnvironmentVariable("BRABENEX_WRITE_DATA") == "1") {
-                using (var output = File.Create(ShippedDataPath()))
-                    DataFiles.Snapshot(Records()).CopyTo(output);
-            }
+            var written = DataFiles.Snapshot(Records()).ToArray();
+            if (Environment.GetEnvironmentVariable("BRABENEX_WRITE_DATA") == "1")
+                File.WriteAllBytes(ShippedDataPath(), written);
+            Assert.Equal(written, File.ReadAllBytes(ShippedDataPath()));
         }
 
         private static string ShippedDataPath([CallerFilePath] string source = "")

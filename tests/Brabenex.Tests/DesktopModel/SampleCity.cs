@@ -26,7 +26,7 @@ namespace Brabenex.Tests.DesktopModel
 
         public const int LeninaId = 1, SovetskayaId = 2, NaberezhnayaId = 3;
         public const string Lenina = "проспект Ленина", Sovetskaya = "Советская улица", Naberezhnaya = "Набережная улица";
-        /// <summary>Roads: Lenina west and east (Primary), Sovetskaya (Secondary), Naberezhnaya (Residential), a service road with no street.</summary>
+        /// <summary>Roads: Lenina west and east (FourLane), Sovetskaya (TwoLane), Naberezhnaya (OneLaneTwoLine), a service road with no street (OneLaneOneLine).</summary>
         public const int LeninaWestRoadId = 1, LeninaEastRoadId = 2, SovetskayaRoadId = 3, NaberezhnayaRoadId = 4, ServiceRoadId = 5;
 
         /// <summary>Addresses: Lenina 1, Lenina 3, Sovetskaya 10, Naberezhnaya 2.</summary>

@@ -15,6 +15,7 @@ namespace Brabenex.Tests.Model
             var range = Assert.Single(single.Items);
             Assert.Equal(ActivityCalendarItemType.SingleDate, range.Type);
             Assert.Equal(new DateTime(2030, 3, 5), range.DateFrom);
+            Assert.Equal(new DateTime(2030, 3, 5), Assert.Single(ActivityCalendarParser.TryParse("5 Марта 2030").Items).DateFrom);
 
             var several = ActivityCalendarParser.TryParse("5, 6 апреля 2030");
             Assert.Equal(new[] { new DateTime(2030, 4, 5), new DateTime(2030, 4, 6) }, several.Items.Select(i => i.DateFrom.Value));
@@ -27,6 +28,8 @@ namespace Brabenex.Tests.Model
             Assert.Equal(ActivityCalendarItemType.ContinuedDateRange, continued.Type);
             Assert.Equal(new DateTime(2030, 3, 5), continued.DateFrom);
             Assert.Equal(new DateTime(2030, 3, 10), continued.DateTo);
+            var dashed = Assert.Single(ActivityCalendarParser.TryParse("с 5 - 10 марта 2030").Items);
+            Assert.Equal(new DateTime(2030, 3, 10), dashed.DateTo);
 
             var everyDay = Assert.Single(ActivityCalendarParser.TryParse("1...5.06.2030").Items);
             Assert.Equal(ActivityCalendarItemType.EveryDay, everyDay.Type);

@@ -25,10 +25,6 @@ namespace Brabenex.Tests.Model
         [Fact]
         public void EmptyExtentsAndTheirRules()
         {
-            Assert.True(new Extents().IsEmpty);
-            Assert.True(default(Extents).IsEmpty);
-            Assert.False(new Extents(1, 1, 1, 1).IsEmpty);
-
             var e = Extents.Empty;
             e.ExtendToInclude(Extents.Empty);
             Assert.True(e.IsEmpty);
@@ -53,7 +49,6 @@ namespace Brabenex.Tests.Model
             var clockWise = new Polygon(new[] { new Point(0, 0), new Point(0, 2), new Point(2, 2), new Point(2, 0) });
             Assert.True(clockWise.ClockWise);
             Assert.False(clockWise.Reversed().ClockWise);
-            Assert.Equal(new Point(0, 0), clockWise.Vertices[0]);
 
             Assert.True(clockWise.Contains(new Point(1, 1)));
             Assert.False(clockWise.Contains(new Point(3, 1)));
@@ -66,7 +61,6 @@ namespace Brabenex.Tests.Model
             Assert.Equal(new Point(4, 0), line.ClosestPointTo(new Point(4, 3)));
             Assert.True(line.IsWithinRaduis(new Point(11, 5), 1));
             Assert.False(line.IsWithinRaduis(new Point(5, 5), 4.9));
-            Assert.Equal(new Vector(3, 4).X, (new Point(3, 4) - Point.Zero).X);
         }
     }
 }

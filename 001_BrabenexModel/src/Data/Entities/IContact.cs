@@ -16,7 +16,7 @@ namespace Brabenex.Model.Data.Entities
 	}
 
 	/// <summary>
-	/// Stored as an int.
+	/// Written to the data files as one byte (ContactRecord).
 	/// </summary>
 	public enum ContactType
 	{

@@ -26,13 +26,6 @@ namespace Brabenex.Model.Data.Entities
 		PTStop = 140,
 		PublicTransportStop = 150,
 		WatercraftStop = 160,
-		Grassland = 170,
-		MilitaryBase = 180,
-		StadiumArea = 190,
-		Vineyard = 200,
-		Waterbody = 210,
-		Cemetery = 220,
-		Farmland = 230,
 		Plaza = 240,
 		Wood = 250
 	}

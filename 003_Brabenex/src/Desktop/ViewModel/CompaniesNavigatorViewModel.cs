@@ -39,7 +39,7 @@ namespace Brabenex.Desktop.ViewModel
             base.NewCompanySearchResult(sender, e);
 
             // Only rubric searches are logged. For them Data is taken to be an IRubric, and for
-            // RelatedCompany the referer data an ICompany; other types would throw on the cast.
+            // a Company referer the referer data an ICompany; other types would throw on the cast.
             if(e.Query.Type == CompanySearchQueryType.Rubric)
             {
                 var statEvent = new RubricExpandedStatEvent

@@ -77,7 +77,7 @@ namespace Brabenex.Desktop.ViewModel
         {
             get
             {
-                // Only the Downloading stage counts as in progress. Fetching and processing the
+                // Only the DownloadingPackages stage counts as in progress. Fetching and processing the
                 // update list do not.
                 return !IsCompleted && ProcessingState == DataUpdaterProgressState.DownloadingPackages;
             }
@@ -161,8 +161,8 @@ namespace Brabenex.Desktop.ViewModel
                 },
                 () =>
                 {
-                    // UnhandledError allows hiding only after completion. NotCompleted, Completed
-                    // and UpdateCanceled allow it whenever ResultType holds them, and ResultType
+                    // Error allows hiding only after completion. NotConfigured, Success and
+                    // Canceled allow it whenever ResultType holds them, and ResultType
                     // is null while an update runs.
                     return (this.IsCompleted && this.ResultType == DataUpdateResultType.Error) || this.ResultType == DataUpdateResultType.NotConfigured || this.ResultType == DataUpdateResultType.Success || this.ResultType == DataUpdateResultType.Canceled;
                 },
@@ -320,7 +320,7 @@ namespace Brabenex.Desktop.ViewModel
             }
 
             // Every result other than a successful data update asks the force-updates view model
-            // whether to show itself, including NotNecessary and UpdateCanceled.
+            // whether to show itself, including NotNeeded and Canceled.
             if (this.ResultType != DataUpdateResultType.Success)
             {
                 ForceUpdatesViewModel viewModel = ViewModelLocator.NewForceUpdates();
@@ -339,8 +339,8 @@ namespace Brabenex.Desktop.ViewModel
             this.CurrentServer = e.CurrentServer;
             this.DownloadSize = FileInfoHelper.GetFileSizeString(e.DownloadSize);
 
-            // The window is shown only on the transition into Downloading. Later progress events
-            // in the same state do not reopen a window the user has hidden.
+            // The window is shown only on the transition into DownloadingPackages. Later progress
+            // events in the same state do not reopen a window the user has hidden.
             if (this.ProcessingState != e.State && e.State == DataUpdaterProgressState.DownloadingPackages)
             {
                 this.IsVisible = true;

@@ -15,15 +15,21 @@ namespace Brabenex.Desktop.ViewModel
     internal class DesktopUpdateCheckerViewModel : AppUpdateCheckerViewModel
     {
         /// <summary>
-        /// Update servers passed to the base checker; one is flagged local and the other not. The
-        /// appSettings key versionServers (URLs without http:// separated by ';', the first local)
-        /// replaces them.
+        /// Update servers passed to the base checker; one is flagged local and the other not.
         /// </summary>
-        private static readonly UpdateServerInfo[] servers = ConfigurationManager.AppSettings["versionServers"]?.Split(';').Select((url, i) => new UpdateServerInfo { Url = url, IsLocal = i == 0 }).ToArray() ?? new[]
+        private static readonly UpdateServerInfo[] servers = 
         {
             new UpdateServerInfo{Url = "upd.primary-mirror.example/Brabenex.Desktop", IsLocal = true},
             new UpdateServerInfo{Url = "upd.secondary-mirror.example/Brabenex.Desktop", IsLocal = false},
         };
+
+        static DesktopUpdateCheckerViewModel()
+        {
+            // The appSettings key versionServers (URLs without http:// separated by ';', the first local) replaces these.
+            var urls = ConfigurationManager.AppSettings["versionServers"];
+            if (urls != null)
+                servers = urls.Split(';').Select((url, i) => new UpdateServerInfo { Url = url, IsLocal = i == 0 }).ToArray();
+        }
 
         private const string detailsLink = "http://downloads-site.example/downloads";
         /// <summary>

@@ -130,7 +130,7 @@ namespace Brabenex.Desktop.ViewModel
             else if (lastQuery.Type == ActivitySearchQueryType.Rubric)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.Rubric;
-                // The Data cast relies on ByRubric queries carrying an IActivityRubric; for
+                // The Data cast relies on Rubric queries carrying an IActivityRubric; for
                 // company queries it must be an ICompany.
                 evt.SourceObjectId = ((IActivityRubric)lastQuery.Data).RubricId;
             }
@@ -198,7 +198,7 @@ namespace Brabenex.Desktop.ViewModel
             else if (refererInfo.RefererType == SearchQueryRefererType.MapAd)
             {
                 evt.SourceType = KeyObjectExpandedSourceType.MapAd;
-                // Assumes CompanyOfficeBanner referrers carry an IMapAd with a non-null office.
+                // Assumes MapAd referrers carry an IMapAd with a non-null office.
                 evt.SourceObjectId = ((IMapAd)refererInfo.RefererData).CompanyOffice.CompanyOfficeId;
             }
             else if (refererInfo.RefererType == SearchQueryRefererType.Branch)

@@ -20,12 +20,19 @@ namespace Brabenex.Model.Feedback
             public bool IsLocal;
         }
 
-        // The appSettings key feedbackServers (URLs separated by ';', the first local) replaces these.
-        private static FeedbackServerInfo[] servers = ConfigurationManager.AppSettings["feedbackServers"]?.Split(';').Select((url, i) => new FeedbackServerInfo { Url = url, IsLocal = i == 0 }).ToArray() ?? new FeedbackServerInfo[]
+        private static FeedbackServerInfo[] servers = new FeedbackServerInfo[]
         {
             new FeedbackServerInfo { Url = "http://api.feedback-local.example/api", IsLocal = true },
             new FeedbackServerInfo { Url = "http://api.feedback.example/api", IsLocal = false }
         };
+
+        static FeedbackSender()
+        {
+            // The appSettings key feedbackServers (URLs separated by ';', the first local) replaces these.
+            var urls = ConfigurationManager.AppSettings["feedbackServers"];
+            if (urls != null)
+                servers = urls.Split(';').Select((url, i) => new FeedbackServerInfo { Url = url, IsLocal = i == 0 }).ToArray();
+        }
 
         private BackgroundWorker bgWorker;
         private IFeedbackRequestSerializer serializer;
@@ -66,11 +73,13 @@ namespace Brabenex.Model.Feedback
                         try
                         {
                             using (var serverResponse = (HttpWebResponse)serverRequest.GetResponse())
-                            if (serverResponse.StatusCode == HttpStatusCode.OK)
                             {
-                                serverInfo = server;
-                                tryServersFromIndex = i;
-                                break;
+                                if (serverResponse.StatusCode == HttpStatusCode.OK)
+                                {
+                                    serverInfo = server;
+                                    tryServersFromIndex = i;
+                                    break;
+                                }
                             }
                         }
                         catch // if some error
@@ -109,14 +118,16 @@ namespace Brabenex.Model.Feedback
                     // A non-OK status or a thrown exception here leaves Result unset and ends as
                     // Error, not as a retry on the next server.
                     using (var feedbackResponse = (HttpWebResponse)feedbackRequest.GetResponse())
-                    if (w.CancellationPending)
                     {
-                        e.Cancel = true;
-                        return;
-                    }
-                    else if (feedbackResponse.StatusCode == HttpStatusCode.OK)
-                    {
-                        e.Result = true;
+                        if (w.CancellationPending)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
+                        else if (feedbackResponse.StatusCode == HttpStatusCode.OK)
+                        {
+                            e.Result = true;
+                        }
                     }
                 };
             bgWorker.ProgressChanged += (s, e) =>
