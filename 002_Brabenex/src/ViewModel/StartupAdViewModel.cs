@@ -39,7 +39,7 @@ namespace Brabenex.ViewModel
 				}
 
 				this.ad = ads.FirstOrDefault(x => x.Index > lastIndex) ?? ads.First();
-				lastIndex = ads.IndexOf(ad);
+				lastIndex = ad.Index;
 			}
 
 			if (ad != null)

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using Brabenex.Desktop.Data;
 using Brabenex.Desktop.Model;
 using Brabenex.Model;
 using Brabenex.Model.Data.Entities;
@@ -86,6 +88,27 @@ namespace Brabenex.Tests.CoreWPF
             var exercise = new ActivityItemViewModel(null, db.ActivitiesRepo.GetActivityById(ExerciseId), false, false, new ActivitySearch(db));
             Assert.Equal("ежедневно с 1 июня по 31 августа 2030", exercise.CalendarString);
             Assert.Equal("свободно", exercise.AvailabilityString);
+        }
+
+        [Fact]
+        public void StartupAdsGoRoundWhateverTheirIndexValues()
+        {
+            // Visible ads with Index 1, 2, 3 at positions 0, 1, 2, in a data.dat beside the program,
+            // which Database reads before the embedded one.
+            var records = Records();
+            records.Add(new StartupAdRecord { StartupAdId = 2, Index = 2, CompanyId = BankId, Url = "", IsVisible = true });
+            records.Add(new StartupAdRecord { StartupAdId = 3, Index = 3, CompanyId = MayakId, Url = "", IsVisible = true });
+            var dataFile = Path.Combine(Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]), "data.dat");
+            File.WriteAllBytes(dataFile, DataFiles.Snapshot(records).ToArray());
+            try {
+                var adsDb = new Database(new ListLogger());
+                ILastDisplayedStartupAdIndexStorage storage = new DesktopSettings();
+                storage.SetLastIndex(3);
+                var shown = Enumerable.Range(0, 4).Select(i => new StartupAdViewModel(adsDb, storage).Ad.StartupAdId);
+                Assert.Equal(new[] { 1, 2, 3, 1 }, shown);
+            } finally {
+                File.Delete(dataFile);
+            }
         }
 
         [Fact]
