@@ -21,7 +21,7 @@ namespace Brabenex.Desktop.Model
 		{
             this.db = db;
 			// Id lookups go through this sorted index. An unknown id makes the SortedList indexer
-			// throw KeyNotFoundException.
+			// throw KeyNotFoundException; GetCompanyById gives null for it instead.
 			companies = db.CompanyIndex;
 		}
 
@@ -128,7 +128,9 @@ namespace Brabenex.Desktop.Model
 
 		public ICompany GetCompanyById(int companyId, IncludeChildren includeChildren = null)
 		{
-			return companies[companyId];
+			ICompany company;
+			companies.TryGetValue(companyId, out company);
+			return company;
 		}
 
 		public void RemoveRubric(ICompany company, IRubric rubric)

@@ -29,13 +29,16 @@ namespace Brabenex.Model.Feedback
 
         #endregion
 
+        private static XmlSerializer serializer;
+
         /// <summary>
-        /// A new XmlSerializer is built on every call. Adding a request subclass requires adding it
-        /// to this type array.
+        /// The XmlSerializer is built on the first call and kept, since each one built with extra
+        /// types loads an assembly of its own. Adding a request subclass requires adding it to this
+        /// type array.
         /// </summary>
         private XmlSerializer GetSerializer()
         {
-            return new XmlSerializer(typeof (FeedbackRequestModel), new Type[] {typeof (AddCompanyRequestData), typeof (EditCompanyRequestData), typeof(MapEditRequestData)});
+            return serializer ?? (serializer = new XmlSerializer(typeof (FeedbackRequestModel), new Type[] {typeof (AddCompanyRequestData), typeof (EditCompanyRequestData), typeof(MapEditRequestData)}));
         }
     }
 }

@@ -250,9 +250,12 @@ namespace Brabenex.Model.Search
 		public void FindCompanyById(int companyId, SearchQueryRefererInfo refererInfo)
 		{
 			// The company is looked up here before the query is built, so the query holds the
-			// stored instance.
+			// stored instance; an unknown id searches nothing.
 			ICompany company = GetCompanyById(companyId);
-			FindCompanies(new CompanySearchQueryInfo(CompanySearchQueryType.Company, company, refererInfo));
+			if (company != null)
+			{
+				FindCompanies(new CompanySearchQueryInfo(CompanySearchQueryType.Company, company, refererInfo));
+			}
 		}
 
 		// FindCompaniesByStreet

@@ -11,7 +11,7 @@ namespace Brabenex.Model.Search {
         }
 
         public override int GetHashCode() {
-            return HashCodeBuilder.Combine(new int[]{base.GetHashCode(), Name.GetHashCode()});
+            return HashCodeBuilder.Combine(new int[]{Name.GetHashCode()});
         }
 
         public override bool Equals(object obj) {

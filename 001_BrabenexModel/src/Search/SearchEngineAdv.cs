@@ -626,9 +626,10 @@ namespace Brabenex.Model.Search
             }
 
             bool starts = word.StartsWith(tpl);
-            // Always true for a non-empty word, so the else branch below is never reached. An
-            // empty tpl throws at tpl[0]; the tokenizer never produces one.
-            if (tplLength >= 1 || Char.IsDigit(tpl[0]))
+            // A one-letter word other than a digit only matches exactly (above); as a prefix it
+            // scores 0 and elsewhere -1. An empty tpl throws at tpl[0]; the tokenizer never
+            // produces one.
+            if (tplLength >= 2 || Char.IsDigit(tpl[0]))
             {
                 double startsWithFactor = 0;
                 double containsFactor = 0;

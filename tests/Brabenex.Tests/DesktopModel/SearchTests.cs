@@ -34,6 +34,7 @@ namespace Brabenex.Tests.DesktopModel
             Assert.Contains(search("ленина 3"), i => i.Type == SearchItem.ItemType.Address && i.Address.Value == Lenina + ", 3");
             Assert.Contains(search("радуга"), i => i.Type == SearchItem.ItemType.Building && i.Building.BuildingId == TradeCentreId);
             Assert.Contains(search("универ"), i => i.Type == SearchItem.ItemType.PTStopsWithName && i.PTStopsWithName.Name == StopStore);
+            Assert.Contains(new SearchItem(new PTStopsWithName(StopStore)), new HashSet<SearchItem>(search("универ")));
             Assert.Contains(search("автобус 5"), i => i.Type == SearchItem.ItemType.RouteMaster && i.RouteMaster.Ref == RouteRef);
 
             var typedInLatin = search("ktybyf").Select(i => i.SearchObject).ToList();
@@ -65,6 +66,9 @@ namespace Brabenex.Tests.DesktopModel
             Assert.Equal(new[] { Romashka, Bank }, results[2].Companies.Select(c => c.Name));
             Assert.Same(results[1].Query, results[3].Query);
             Assert.Equal(new[] { Zdorovye, Bank }, results[3].Companies.Select(c => c.Name));
+
+            search.FindCompanyById(-1, null);
+            Assert.Equal(4, results.Count);
         }
 
         [Fact]

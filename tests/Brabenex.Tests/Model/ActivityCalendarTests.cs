@@ -38,6 +38,16 @@ namespace Brabenex.Tests.Model
         }
 
         [Fact]
+        public void RangeWithoutStartIsWithinAPeriodBeforeItsEnd()
+        {
+            var activity = new Brabenex.Model.Data.Entities.SampleData.Activity {
+                CalendarItems = new[] { new ActivityCalendar.DateRange(ActivityCalendarItemType.ContinuedDateRange, null, new ActivityCalendar.DateItem(10, 3, 2030)) }
+            };
+            Assert.True(ActivityHelper.IsWithinDatePeriod(activity, new DateTime(2030, 3, 1), new DateTime(2030, 3, 1)));
+            Assert.False(ActivityHelper.IsWithinDatePeriod(activity, new DateTime(2030, 3, 11), new DateTime(2030, 3, 11)));
+        }
+
+        [Fact]
         public void MissingYearIsTheCurrentOne()
         {
             var item = Assert.Single(ActivityCalendarParser.TryParse("12.07").Items);

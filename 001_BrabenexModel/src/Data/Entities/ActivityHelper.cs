@@ -31,7 +31,7 @@ namespace Brabenex.Model.Data.Entities
                             if (!(anchor <= i.DateTo)) {
                                 continue;
                             }
-                            if (!(to >= i.DateFrom)) {
+                            if (i.DateFrom != null && !(to >= i.DateFrom)) {
                                 continue;
                             }
                         }
