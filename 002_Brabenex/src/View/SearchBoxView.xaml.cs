@@ -262,7 +262,7 @@ namespace Brabenex.View
 		{
 			ListBoxItem item = null;
 			// A click on text starts at an Inline, which the visual tree cannot climb, so step
-			// through its logical parent.
+			// through its logical parents, nested inlines included, up to the text block.
 			for (DependencyObject tmp = e.OriginalSource as DependencyObject; tmp != null; tmp = VisualTreeHelper.GetParent(tmp))
 			{
 				if (tmp is ListBoxItem)
@@ -270,8 +270,9 @@ namespace Brabenex.View
 					item = (ListBoxItem)tmp;
 					break;
 				}
-				else if (tmp is Inline)
-					tmp = ((Inline)tmp).Parent;
+				else
+					while (tmp is Inline)
+						tmp = ((Inline)tmp).Parent;
 			}
 
 			if (item != null)

@@ -73,6 +73,9 @@ namespace Brabenex.ViewModel
 
 		private void HandleCheckUpdatesCallback(string newVersion, string errorMessage, UpdateServerInfo server)
 		{
+			// Version.txt usually ends with a line break, which is no part of the version.
+			if (newVersion != null)
+				newVersion = newVersion.Trim();
 			bool updateAvailable = newVersion != null;
 			if (updateAvailable)
 			{

@@ -179,7 +179,8 @@ namespace Brabenex.ViewModel
 			                                      	{
 			                                      		if (s != currentBgWorker) return;
 
-			                                      		if (e.Result is bool && (bool) e.Result)
+			                                      		// Result rethrows the worker's error, so it is read only when there was none.
+			                                      		if (e.Error == null && e.Result is bool && (bool) e.Result)
 			                                      		{
 			                                      			state = UpdaterState.ReadyToDownload;
 			                                      			RaisePropertyChanged((string) null);
@@ -226,10 +227,13 @@ namespace Brabenex.ViewModel
 			                          					read = reader.Read(buffer, 0, bufferSize);
 			                          					downloaded += read;
 			                          					fs.Write(buffer, 0, read);
-														currentBgWorker.ReportProgress((int)(100.0 * downloaded / size));
+														// Without a known length (-1) no percentage can be given.
+														if (size > 0)
+															currentBgWorker.ReportProgress((int)(100.0 * downloaded / size));
 			                          				} while (read > 0 && !currentBgWorker.CancellationPending);
 
-													if (size > 0 && downloaded == size || size == 0)
+													// Without a known length the download is complete when the stream has ended.
+													if (size > 0 && downloaded == size || size <= 0 && read == 0)
 													{
 														currentBgWorker.ReportProgress(100);
 														downladed = true;

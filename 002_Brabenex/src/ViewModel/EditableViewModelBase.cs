@@ -32,10 +32,14 @@ namespace Brabenex.ViewModel
             }
             set
             {
-                base.Set(() => CanEdit, ref canEdit, value);
-                // Any change of CanEdit leaves edit mode without fetching, so unsaved edits stay
-                // in the properties until the next fetch.
-                this.IsInEditMode = false;
+                // Taking editing away leaves edit mode as Cancel does: the edits are discarded by a
+                // fetch and every bound property is refreshed.
+                if (base.Set(() => CanEdit, ref canEdit, value) && !value && this.IsInEditMode)
+                {
+                    this.FetchEditableProperties();
+                    this.IsInEditMode = false;
+                    this.RaisePropertyChanged(null);
+                }
                 UpdateCommandsState();
             }
         }

@@ -58,6 +58,10 @@ namespace Brabenex.Tests.CoreWPF
             Assert.Equal(new[] { "Аптека на Советской" }, pharmacy.Offices.Select(o => o.Office.Name));
             pharmacy.ShowAllOfficesCommand.Execute(null);
             Assert.Equal(2, pharmacy.Offices.Count());
+            // Phones shown in an office stay shown when the office list is rebound.
+            pharmacy.Offices.First().Contacts.ShowPhonesCommand.Execute(null);
+            pharmacy.HideAllOfficesCommand.Execute(null);
+            Assert.False(pharmacy.Offices.Single().Contacts.ArePhonesHidden);
 
             HiddenContactsAreShownMessage shown = null;
             Messenger.Default.Register<HiddenContactsAreShownMessage>(this, m => shown = m);

@@ -115,13 +115,31 @@ namespace Brabenex.Tests.Desktop
         {
             using (new StubServer(folder, VersionPort)) {
                 Assert.False(Check(VersionInfo.Version).UpdateAvailable);
-                var checker = Check("1.2.0");
+                var checker = Check("1.2.0\r\n");
                 Assert.True(checker.UpdateAvailable);
                 Assert.Equal("1.2.0", checker.NewVersion);
                 Assert.True(checker.ServerInfo.IsLocal);
             }
             Assert.Equal("1.2.0", settings.LastNewVersion);
             Assert.Equal(DateTime.Today, settings.LastNewVersionCheckDate);
+        }
+
+        [Fact]
+        public void AnInstallerThatCannotBeReachedShowsTheError()
+        {
+            var old = SynchronizationContext.Current;
+            var queue = new PostedQueue();
+            SynchronizationContext.SetSynchronizationContext(queue);
+            try {
+                using (new StubServer(folder, VersionPort)) {
+                    var updater = new AppUpdaterViewModel("http://127.0.0.1:" + VersionPort + "/Brabenex.Desktop/missing.exe", false, this, new AppInfo());
+                    Assert.True(queue.Posted.TryTake(out var completed, 30000));
+                    completed();
+                    Assert.True(updater.IsError);
+                }
+            } finally {
+                SynchronizationContext.SetSynchronizationContext(old);
+            }
         }
 
         private AppUpdateCheckerViewModel Check(string version)

@@ -68,13 +68,17 @@ namespace Brabenex.View.Map {
         private static void MapDataChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             MapImage mapImage = (MapImage)d;
             mapImage.TryRecreateRenderer();
+            if (e.OldValue != null)
+                ((ICachedMapData)e.OldValue).Updated -= mapImage.MapDataUpdated;
             if (mapImage.MapData != null) {
-                // Each assignment adds a handler that rebuilds the renderer when the data reports
-                // an update.
-                mapImage.MapData.Updated += (s, ee) => {
-                    mapImage.TryRecreateRenderer();
-                };
+                // The handler that rebuilds the renderer when the data reports an update is moved
+                // from the old data to the new one, so only the current data drives it.
+                mapImage.MapData.Updated += mapImage.MapDataUpdated;
             }
+        }
+
+        private void MapDataUpdated(object sender, EventArgs e) {
+            TryRecreateRenderer();
         }
 
         public static readonly DependencyProperty ViewportProperty =

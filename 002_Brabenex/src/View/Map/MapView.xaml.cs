@@ -28,6 +28,7 @@ namespace Brabenex.View.Map
     private bool isViewportAnimating;
 
     private readonly Storyboard zoomStoryBoard = new Storyboard();
+    private EventHandler zoomAnimationCompleted;
 
     private bool initialized;
 
@@ -96,6 +97,9 @@ namespace Brabenex.View.Map
 
       // Если мы на полпути анимации начали новую, добиваем вид до конца перед этим
       zoomStoryBoard.Stop(mapImage);
+      // Stop raises no Completed, so the running animation's handler is called here.
+      if (isViewportAnimating)
+        zoomAnimationCompleted(this, EventArgs.Empty);
 
       MapViewportAnimationBase animation = null;
       // A straight pan is used only when the zoom changes by at most about half a level and the
@@ -135,7 +139,7 @@ namespace Brabenex.View.Map
       mapLabelsImage.ForceHideLabels = true;
 
       // Действия после окончания анимации области видимости
-      animation.Completed += (s1, e1) =>
+      zoomAnimationCompleted = (s1, e1) =>
         {
           if (done != null)
             done();
@@ -154,6 +158,7 @@ namespace Brabenex.View.Map
 
           VM.OnViewportFixed();
         };
+      animation.Completed += zoomAnimationCompleted;
 
       // Запускаем анимацию свойства Viewport у mapImage
       zoomStoryBoard.Begin(mapImage, true);

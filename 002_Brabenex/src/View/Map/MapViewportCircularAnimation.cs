@@ -111,6 +111,13 @@ namespace Brabenex.View.Map
       // zero. The viewport is then left as it is.
       if (p.Equals(new Parameters()) || p.duration == 0.0)
         return;
+      // Without an arc (the NaN markers) the viewport goes straight to the target.
+      if (double.IsNaN(p.r))
+      {
+        viewport.MapCenter = new Point(p.x2, p.y2);
+        viewport.Resolution = 700/p.h2;
+        return;
+      }
 
       var at = p.aStart + progress * (p.aEnd - p.aStart);
       var bt = p.r * Math.Cos(at);  // От oy

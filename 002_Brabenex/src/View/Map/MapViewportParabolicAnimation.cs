@@ -38,9 +38,10 @@ namespace Brabenex.View.Map
         // distance of 98 gives t = √20 ≈ 4.47.
         t = Math.Pow(4*(dh*dh + d) / g / g, 1.0/4.0);
         
-        vxy = (toXY - xy1) / t;
+        // A flight of zero time (same centre and height) keeps both speeds zero.
+        vxy = t > 0 ? (toXY - xy1) / t : toXY - xy1;
         // The vertical speed that reaches toH at time t under gravity g.
-        vh = dh / t + g * t / 2;
+        vh = t > 0 ? dh / t + g * t / 2 : 0;
       }
 
       public Point xy(double t)

@@ -112,7 +112,9 @@ namespace Brabenex.ViewModel.Map
 
         public void Close()
         {
-            // Raising Closed is the only effect; removal from the map is left to the handlers.
+            // Stops following the viewport and raises Closed; removal from the map is left to the
+            // handlers.
+            Viewport.PropertyChanged -= ViewportPropertyChanged;
             if (Closed != null)
                 Closed(this, new EventArgs());
         }

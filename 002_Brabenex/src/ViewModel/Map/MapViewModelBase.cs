@@ -323,14 +323,14 @@ namespace Brabenex.ViewModel.Map {
 		}
 
 		/// <summary>
-		/// Ads with any display mode other than None show once the zoom reaches their MinZoom.
+		/// Ads shown Always show once the zoom reaches their MinZoom.
 		/// Otherwise an ad needs a linked office and a current search that is not NearestTo. It
 		/// then shows when its company is in the results or shares a rubric with all of them.
 		/// WhenRubricIsShown also accepts a shared rubric category.
 		/// </summary>
 		private bool ShouldAdBeDisplayed(IMapAd ad, IEnumerable<IRubric> queriedRubrics, 
 			IEnumerable<IRubricCategory> queriedRubricCategories) {
-			if (ad.DisplayMode != MapAdDisplayMode.None && this.viewport.Zoom >= ad.MinZoom) {
+			if (ad.DisplayMode == MapAdDisplayMode.Always && this.viewport.Zoom >= ad.MinZoom) {
 				return true;
 			}
 			if (ad.CompanyOffice != null && lastCompanyQueryInfo != null && lastCompanyQueryInfo.Type != CompanySearchQueryType.NearestTo) {
@@ -513,9 +513,10 @@ namespace Brabenex.ViewModel.Map {
 		public virtual void HandleMapObjectDoubleClick(IMapObject mapObject, System.Windows.Point mousePos) {
 			if (mapObject is IBuilding) {
 				var building = (IBuilding)mapObject;
-				var session = this.dataService.NewSession();
-				if (session.CompaniesRepo.GetCompaniesCountByBuilding(building) > 0) {
-					this.companySearch.FindCompaniesByBuilding(building, new SearchQueryRefererInfo(SearchQueryRefererType.BuildingPopup, building));
+				using (var session = this.dataService.NewSession()) {
+					if (session.CompaniesRepo.GetCompaniesCountByBuilding(building) > 0) {
+						this.companySearch.FindCompaniesByBuilding(building, new SearchQueryRefererInfo(SearchQueryRefererType.BuildingPopup, building));
+					}
 				}
 			} else if (mapObject is IRoad) {
 				var street = ((IRoad)mapObject).Street;
