@@ -70,13 +70,14 @@ namespace Brabenex.Desktop.Model {
                                 data.Write(writer);
                             }
                         }
-                        var resp = (HttpWebResponse)req.GetResponse();
-                        // Only a 200 OK resets the pack and stops; an error or other status moves
-                        // on to the next server, and if all fail the pack is kept for a later run.
-                        if (resp.StatusCode == HttpStatusCode.OK) {
-                            //if we successfully posted stats, reset our stat pack
-                            this.statManager.Reset();
-                            break;
+                        using (var resp = (HttpWebResponse)req.GetResponse()) {
+                            // Only a 200 OK resets the pack and stops; an error or other status moves
+                            // on to the next server, and if all fail the pack is kept for a later run.
+                            if (resp.StatusCode == HttpStatusCode.OK) {
+                                //if we successfully posted stats, reset our stat pack
+                                this.statManager.Reset();
+                                break;
+                            }
                         }
                     }
                     catch (Exception) {
