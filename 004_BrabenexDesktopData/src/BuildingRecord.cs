@@ -32,8 +32,8 @@ namespace Brabenex.Desktop.Data
             {
                 polygon = value;
                 // The vertices are copied before rounding, so the Polygon passed in keeps its own
-                // points. Equals and Write use this copy, so two buildings whose vertices differ
-                // only below single precision compare equal.
+                // points. Equals, GetHashCode and Write use this copy, so two buildings whose
+                // vertices differ only below single precision compare equal.
                 roundedVertices = polygon.Vertices.ToArray();
                 RoundVerticesToSingle(roundedVertices);
             }
@@ -149,7 +149,7 @@ namespace Brabenex.Desktop.Data
 
         public override int GetHashCode()
         {
-            return BuildHashCode(BuildingId, AddressId, BuildingType, Geom, LabelCenter, Floors, Name, HideHouseNo);
+            return BuildHashCode(BuildingId, AddressId, BuildingType, roundedVertices, LabelCenter, Floors, Name, HideHouseNo);
         }
 
         #endregion

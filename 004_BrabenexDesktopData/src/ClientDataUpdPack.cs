@@ -52,7 +52,7 @@ namespace Brabenex.Desktop.Data
         public ClientDataUpdPack(Stream input)
         {
             var reader = new ClientDataUpdPackReader(input);
-            var header = (ClientUpdPackHeaderRecord)reader.ReadHeader();
+            Header = (ClientUpdPackHeaderRecord)reader.ReadHeader();
 
             // О порядке считывания записей см. также в ClientDataUpdPackBuilder.ProcessPacks()
             //This order is also assumed in Brabenex.Desktop.Updater.Program.ProcessPacks()

@@ -170,7 +170,7 @@ namespace Brabenex.Desktop.Data
                     type = typeof(CompanyOfficeRecord);
                     id = con.OfficeId;
                 }
-                if (deletedKeys[type].Contains(id))
+                if (type != null && deletedKeys[type].Contains(id))
                 {
                     contactData.RemoveAt(i);
                 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Brabenex.Desktop.Data;
 using Brabenex.Diagnostics;
+using Brabenex.Geom;
 using Xunit;
 
 namespace Brabenex.Tests.Data
@@ -14,7 +15,10 @@ namespace Brabenex.Tests.Data
 
         public void Dispose()
         {
-            Directory.Delete(Path.GetDirectoryName(updPacks.TrimEnd('/')), true);
+            var root = Path.GetDirectoryName(updPacks.TrimEnd('/'));
+            if (Directory.Exists(root)) {
+                Directory.Delete(root, true);
+            }
         }
 
         [Fact]
@@ -70,6 +74,43 @@ namespace Brabenex.Tests.Data
             Assert.Equal(2, ad.MinZoom);
             Assert.Equal("Новая", ((StreetRecord)loader.Data[typeof(StreetRecord)][2]).Name);
             Assert.Equal(new[] { 1, 2 }, loader.BuildingIndices);
+        }
+
+        [Fact]
+        public void PackReadFromAStreamKeepsItsHeader()
+        {
+            var output = new MemoryStream();
+            Pack(1).Write(output);
+            output.Position = 0;
+
+            var pack = new ClientDataUpdPack(output);
+
+            Assert.Equal(1, pack.Header.UpdateNo);
+            Assert.True(pack.IsEmpty);
+        }
+
+        [Fact]
+        public void UpdatePackKeepsAContactWithoutOwner()
+        {
+            var records = DataFiles.Records();
+            records.Add(new ContactRecord { ContactId = 4, ContactType = 1, Value = "22-33-46", Description = "" });
+            DataFiles.WriteUpdInfo(updPacks, DataFiles.WritePack(updPacks, Pack(1), 1));
+
+            var loader = new DataSnapshotLoader(DataFiles.Snapshot(records), updPacks, new ListLogger());
+
+            Assert.False(loader.UpdatesLoadError);
+            Assert.Equal(1, loader.Header.UpdateNo);
+            Assert.Equal(4, loader.Data[typeof(ContactRecord)].Count);
+        }
+
+        [Fact]
+        public void BuildingsEqualAtSinglePrecisionShareAHashCode()
+        {
+            var a = new BuildingRecord { BuildingId = 1, Geom = new Polygon(new[] { new Point(0.1, 0.1), new Point(1.1, 0.1), new Point(1.1, 1.1) }), Name = "" };
+            var b = new BuildingRecord { BuildingId = 1, Geom = new Polygon(new[] { new Point(0.1 + 1e-12, 0.1), new Point(1.1, 0.1), new Point(1.1, 1.1) }), Name = "" };
+
+            Assert.Equal(a, b);
+            Assert.Contains(b, new HashSet<BuildingRecord> { a });
         }
 
         [Theory]
