@@ -91,9 +91,9 @@ namespace Brabenex.Desktop.Stat
             SourceObjectId = reader.ReadInt32();
             byte packed = reader.ReadByte();
             HasBanner = (packed & 1) == 1;
-            // Only three Priority bits are kept, so only values 0..7 round-trip. A larger Priority
-            // reads back different and no longer equals the original.
-            Priority = (byte) ((packed >> 2) & 7);
+            // The six Priority bits that WriteInternal keeps are read back, so values 0..63
+            // round-trip.
+            Priority = (byte) ((packed >> 2) & 63);
             ItemCount = reader.ReadInt16();
             ItemIndex = reader.ReadInt16();
         }

@@ -27,8 +27,8 @@ namespace Brabenex.Desktop.Stat
 
         public static byte[] GetHash(string inputString)
         {
-            HashAlgorithm algorithm = MD5.Create();
-            return algorithm.ComputeHash(Encoding.UTF8.GetBytes(inputString));
+            using (HashAlgorithm algorithm = MD5.Create())
+                return algorithm.ComputeHash(Encoding.UTF8.GetBytes(inputString));
         }
 
         public static string GetHashString(string inputString)

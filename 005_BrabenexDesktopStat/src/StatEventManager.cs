@@ -38,6 +38,7 @@ namespace Brabenex.Desktop.Stat
         private Timer uploadTimer;
         private Task<bool> uploadTask;
         private CancellationTokenSource cancellationSource;
+        private readonly object uploadSync = new object();
 
         public int FlushOnNthEvent { get; set; }
         /// <summary>
@@ -70,14 +71,17 @@ namespace Brabenex.Desktop.Stat
 
         private void BeginUpload()
         {
-            // A tick is skipped while an earlier upload is running. The task checks the state
-            // again when it starts.
-            if (State == StatEventManagerState.Uploading)
-                return;
+            lock (uploadSync)
+            {
+                // A tick is skipped while an earlier upload is running, including one whose task
+                // has not yet set the state.
+                if (State == StatEventManagerState.Uploading || (uploadTask != null && !uploadTask.IsCompleted))
+                    return;
 
-            // Each upload gets its own token source, so StopAsync cancels only the latest task.
-            cancellationSource = new CancellationTokenSource();
-            uploadTask = UploadAsync(cancellationSource.Token);
+                // Each upload gets its own token source, so StopAsync cancels the running task.
+                cancellationSource = new CancellationTokenSource();
+                uploadTask = UploadAsync(cancellationSource.Token);
+            }
         }
 
         /// <summary>

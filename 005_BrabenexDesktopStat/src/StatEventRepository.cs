@@ -26,7 +26,8 @@ namespace Brabenex.Desktop.Stat {
     }
 
     public void AddEvent(StatEvent ev) {
-      eventCache.Add(ev);
+      lock (eventCache)
+        eventCache.Add(ev);
       RaiseEventAdded();
     }
 
@@ -65,6 +66,11 @@ namespace Brabenex.Desktop.Stat {
           // The cache is cleared only after every event has been serialized, so a throwing
           // serializer leaves the events in memory.
           eventCache.Clear();
+        } catch {
+          // A failed write unlocks the file even when leaveLocked is set, since callers unlock
+          // only after a successful flush.
+          file.Unlock();
+          throw;
         } finally {
           if (!leaveLocked)
             file.Unlock();
@@ -75,7 +81,8 @@ namespace Brabenex.Desktop.Stat {
     }
 
     public bool Flush() {
-      return Flush(false);
+      lock (eventCache)
+        return Flush(false);
     }
 
     public bool HasAnyEvents {
@@ -83,7 +90,8 @@ namespace Brabenex.Desktop.Stat {
     }
 
     public bool FlushAndLockFile() {
-      return Flush(true);
+      lock (eventCache)
+        return Flush(true);
     }
 
 

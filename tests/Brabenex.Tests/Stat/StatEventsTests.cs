@@ -106,6 +106,15 @@ namespace Brabenex.Tests.Stat
         }
 
         [Fact]
+        public void SavedExpansionKeepsPriority()
+        {
+            var expanded = new KeyObjectExpandedStatEvent { ObjectType = KeyObjectType.Company, ObjectId = 7, Priority = 8, HasBanner = true };
+            repo.AddEvent(expanded);
+            Assert.True(repo.Flush());
+            Assert.Equal(new StatEvent[] { expanded }, Saved());
+        }
+
+        [Fact]
         public async Task StopFlushesWhatIsLeft()
         {
             manager.Start(false);
