@@ -152,9 +152,9 @@ namespace Brabenex.Desktop.Model
             // Filter by date
             var from = filterParams.From;
             var to = filterParams.To;
-            // Single-date items must fall inside the from–to window, items with an end date must
-            // overlap it, and items without an end date always match.
-            if (from >= DateTime.MinValue || to <= DateTime.MaxValue)
+            // Only a given bound filters: single-date items must fall inside the from–to window,
+            // items with an end date must overlap it, and items without an end date always match.
+            if (from > DateTime.MinValue || to < DateTime.MaxValue)
             {
                 filtered = filtered.Where(a => a.CalendarItems.Any(dd =>
                     ((dd.Type == ActivityCalendarItemType.SingleDate && from <= dd.DateFrom && to >= dd.DateFrom) ||

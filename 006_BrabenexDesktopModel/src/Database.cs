@@ -276,7 +276,9 @@ namespace Brabenex.Desktop.Model {
 				};
 				this.Addresses.Add(address);
 				record.Address = address;
-				street.Addresses.Add(address);
+				if (street != null) {
+					street.Addresses.Add(address);
+				}
 			}
 
 			var buildingCollection = dataIndex.Data[typeof(BuildingRecord)];

@@ -83,9 +83,9 @@ namespace Brabenex.ViewModel
             this.RelatedToAddress = relatedToAddress;
             this.OfficeToShow = officeToShow;
             // Offices in context sort first, then by street name plus house number; offices
-            // without an address sort as an empty string. The query is deferred, so each
-            // enumeration builds new CompanyOfficeViewModel instances.
-            this.offices = company.Offices.OrderBy(x => !this.IsOfficeInContext(x)).ThenBy(x => x.Address != null ? x.Address.Street.Name + x.Address.HouseNo : "").Select(o => new CompanyOfficeViewModel(o, hidePhones));
+            // without an address or its street sort as an empty string. The query is deferred,
+            // so each enumeration builds new CompanyOfficeViewModel instances.
+            this.offices = company.Offices.OrderBy(x => !this.IsOfficeInContext(x)).ThenBy(x => x.Address != null && x.Address.Street != null ? x.Address.Street.Name + x.Address.HouseNo : "").Select(o => new CompanyOfficeViewModel(o, hidePhones));
             this.AllOfficesCount = this.offices.Count();
             int allOfficesCountInContext = this.offices.Count(o => this.IsOfficeInContext(o.Office));
             // Other offices exist only when some but not all offices are in context; with no

@@ -12,10 +12,12 @@ namespace Brabenex.Desktop.Model.Entities
         {
             get
             {
-                // Street must be set or this throws. Only an exactly empty HouseNo drops the
+                // With no Street this is the HouseNo alone. A null or empty HouseNo drops the
                 // number part, so street "Lenina" with HouseNo "5" gives "Lenina, 5".
+                if (Street == null)
+                    return HouseNo;
                 string res = Street.Name;
-                if (HouseNo != String.Empty)
+                if (!String.IsNullOrEmpty(HouseNo))
                     res += ", " + HouseNo;
                 return res;
             }

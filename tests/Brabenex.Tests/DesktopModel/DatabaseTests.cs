@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Brabenex.Desktop.Data;
 using Brabenex.Desktop.Model;
 using Brabenex.Desktop.Model.Entities;
 using Brabenex.Model.Data.Entities;
@@ -39,6 +40,21 @@ namespace Brabenex.Tests.DesktopModel
             Assert.Same(concertPlace, db.MapAds.Single(ad => ad.ActivityPlace != null).ActivityPlace);
             Assert.NotNull(concertPlace.MapAd);
             Assert.Equal(RomashkaId, db.GetVisibleStartupAdsOrderedByIndex().Single().CompanyId);
+        }
+
+        [Fact]
+        public void LoadsAnAddressWithNoStreet()
+        {
+            var records = Records();
+            records.Add(new AddressRecord { AddressId = Naberezhnaya2Id + 1, HouseNo = "7" });
+            var dataFile = Path.Combine(Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]), "data.dat");
+            File.WriteAllBytes(dataFile, DataFiles.Snapshot(records).ToArray());
+            try {
+                var loaded = new Database(new ListLogger());
+                Assert.Equal("7", loaded.Addresses.Single(a => a.Street == null).Value);
+            } finally {
+                File.Delete(dataFile);
+            }
         }
 
         /// <summary>

@@ -7,11 +7,11 @@ namespace Brabenex.Model.Data.Entities
     {
         /// <summary>
         /// Sorts by street name, then by the leading house number, then by the full address text.
-        /// Both addresses need a street and a house number.
+        /// An address with no street sorts before those with one. Both addresses need a house number.
         /// </summary>
         public static int Compare(IAddress a1, IAddress a2)
         {
-            int cmp = String.Compare(a1.Street.Name, a2.Street.Name);
+            int cmp = String.Compare(a1.Street != null ? a1.Street.Name : null, a2.Street != null ? a2.Street.Name : null);
             if (cmp == 0) {
                 // A house number with no leading digits gets int.MaxValue, so it sorts after every
                 // numbered house.

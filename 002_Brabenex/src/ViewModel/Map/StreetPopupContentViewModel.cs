@@ -32,10 +32,10 @@ namespace Brabenex.ViewModel.Map
             using (var session = dataService.NewSession())
             {
                 var streetName = street.Name;
-                // Streets are matched by name, not by identity. Buildings with no address are
-                // skipped so that b.Address.Street is not read on them.
+                // Streets are matched by name, not by identity. Buildings with no address or an
+                // address with no street are skipped so that no missing street is read.
                 this.streetHasAnyBuildings = session.MapDataRepo.GetBuildings().Any(b =>
-                    b.Address != null && b.Address.Street.Name == streetName);
+                    b.Address != null && b.Address.Street != null && b.Address.Street.Name == streetName);
             }
 
             FindCompaniesByMapObjectCommand = new RelayCommand(() => companySearch.FindCompaniesByStreet(Street), keepTargetAlive: true);
