@@ -443,15 +443,14 @@ namespace Brabenex.View.Map.Rendering.Labels
 
 			// if more then half the labels are upside downs
 			// flip the whole label and try again
-			if (upsideDowns >= stringInfo.Characters.Length / 2.0)
+			if (upsideDowns > stringInfo.Characters.Length / 2.0)
 			{
 				// flip
 				if (autoDetectOrientation)
 				{
-					// At least half upside down (for example 3 of 5, since 3 >= 2.5) triggers one
+					// More than half upside down (for example 3 of 5, since 3 > 2.5) triggers one
 					// retry in the opposite order. The retry has a fixed orientation, so it
-					// returns null instead of flipping again. An empty label also ends here with
-					// null.
+					// returns null instead of flipping again.
 					orientation = -orientation;
 					placement = GetPlacementOffset(
 						settings, label, pathPositions, pathDistances,
@@ -521,14 +520,10 @@ namespace Brabenex.View.Map.Rendering.Labels
 			int i;
 			for (i = 0; i < stringInfo.Characters.Length; i++)
 			{
-				StringInfo.CharacterInfo charInfo;
-				if (orientation > 0)
-					charInfo = stringInfo.Characters[i];
-				else
-					charInfo = stringInfo.Characters[stringInfo.Characters.Length - i - 1];
-
-				// Nodes are visited from last to first.
+				// Nodes are visited from last to first. Each box takes the size of the node's own
+				// character, since a reversed line placement holds the characters in reverse order.
 				var node = placement.Nodes[stringInfo.Characters.Length - i - 1];
+				var charInfo = Array.Find(stringInfo.Characters, ci => ci.Character == node.Character);
 
 				float x = node.Position.X;
 				float y = node.Position.Y;
