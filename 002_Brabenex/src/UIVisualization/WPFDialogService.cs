@@ -109,9 +109,10 @@ namespace Brabenex.UIVisualization
                     Application.GetResourceStream(new Uri("/Brabenex.CoreWPF;component/View/Resources/Images/logo.ico", UriKind.RelativeOrAbsolute)).Stream);
             }
 
+            EventHandler<CloseDialogEventArgs> closedHandler = null;
             if (viewModel is INotifyClose)
             {
-                ((INotifyClose)viewModel).Closed += (s, e) =>
+                ((INotifyClose)viewModel).Closed += closedHandler = (s, e) =>
                     {
                         // DialogResult may only be set on a visible modal window, so for modeless
                         // windows the result is dropped and the window is just closed.
@@ -126,9 +127,10 @@ namespace Brabenex.UIVisualization
 
             // Activation requests only apply to modeless windows. A modal window already has focus
             // while it is shown.
+            EventHandler activatedHandler = null;
             if (viewModel is INotifyActivate && !isModal)
             {
-                ((INotifyActivate)viewModel).Activated += (s, e) =>
+                ((INotifyActivate)viewModel).Activated += activatedHandler = (s, e) =>
                     {
                         if (window.WindowState == WindowState.Minimized)
                         {
@@ -157,6 +159,12 @@ namespace Brabenex.UIVisualization
                     {
                         (viewModel as IClosedAware).OnDialogClosed(window.DialogResult);
                     }
+
+                    // The view model may be shown again; its handlers for this window go with it.
+                    if (closedHandler != null)
+                        ((INotifyClose)viewModel).Closed -= closedHandler;
+                    if (activatedHandler != null)
+                        ((INotifyActivate)viewModel).Activated -= activatedHandler;
 
                     // The map entry is removed on close, so AnyDialogOpenedFor and owner lookup
                     // only see live windows.

@@ -86,11 +86,14 @@ namespace Brabenex.View
 		void TextBoxAutoComplete_Loaded(object sender, RoutedEventArgs e)
 		{
 			// Run on Loaded because the owner window and the list template exist only then. Loaded
-			// can fire more than once, adding hooks and handlers again each time.
+			// can fire more than once, so each handler is removed before it is added again.
 			SetupHooks();
 			BindScrollBarValuesToVM();
 			if (VM != null)
+			{
+				VM.PropertyChanged -= ViewModel_PropertyChanged;
 				VM.PropertyChanged += ViewModel_PropertyChanged;
+			}
 		}
 
 		private void BindScrollBarValuesToVM()
@@ -138,11 +141,14 @@ namespace Brabenex.View
 				// Hook который отлавливает нажатия на элементы основного окна, и если они находятся вне popup'а -
 				// скрывает его.
 				Window parentWindow = Window.GetWindow(this);
+				parentWindow.PreviewMouseDown -= OwnerWindowPreviewMouseDown;
 				parentWindow.PreviewMouseDown += OwnerWindowPreviewMouseDown;
+				parentWindow.Deactivated -= OwnerWindowDeactivated;
 				parentWindow.Deactivated += OwnerWindowDeactivated;
 				var wih = new WindowInteropHelper(parentWindow);
 				var hwndSource = HwndSource.FromHwnd(wih.Handle);
 				var hwndSourceHook = new HwndSourceHook(HookHandler);
+				hwndSource.RemoveHook(hwndSourceHook);
 				hwndSource.AddHook(hwndSourceHook);
 			}
 		}

@@ -148,9 +148,9 @@ namespace Brabenex.ViewModel
 										Log("Requesting " + url);
 										var wr = (HttpWebRequest) WebRequest.Create(url);
 										wr.Timeout = server.IsLocal ? 15000 : 30000;
-					             		var response = (HttpWebResponse) wr.GetResponse();
-					             		var stream = response.GetResponseStream();
-					             		newVersionString = new System.IO.StreamReader(stream).ReadToEnd();
+					             		using (var response = (HttpWebResponse) wr.GetResponse())
+					             		using (var reader = new System.IO.StreamReader(response.GetResponseStream()))
+					             			newVersionString = reader.ReadToEnd();
 
 										newVersion = new Version(newVersionString.Trim());
 									}

@@ -178,6 +178,8 @@ namespace Brabenex.View.Map {
             // A zero or negative size leaves no picture, so the bitmap is dropped rather than
             // cloned with an empty rectangle.
             if (cropRect.Width <= 0 || cropRect.Height <= 0) {
+                if (bitmap != null)
+                    bitmap.Dispose();
                 bitmap = null;
             } else {
                 // The clone is made before the old bitmap is disposed because it copies from it.
@@ -312,6 +314,7 @@ namespace Brabenex.View.Map {
             if (bitmap == null) {
                 return;
             }
+            WorkTimeCounter.BeginFrame("UpdateImageSource");
             WriteableBitmap writeableBitmap = Source as WriteableBitmap;
             BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0,
                         bitmap.Width, bitmap.Height),

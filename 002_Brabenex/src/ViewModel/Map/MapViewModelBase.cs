@@ -1129,12 +1129,14 @@ namespace Brabenex.ViewModel.Map {
 				if (this.savedPointVisibleTimer != null) {
 					this.savedPointVisibleTimer.Dispose();
 				}
-				this.savedPointVisibleTimer = new System.Timers.Timer(1000);
+				var timer = new System.Timers.Timer(1000);
+				this.savedPointVisibleTimer = timer;
 				this.savedPointVisibleTimer.Elapsed += delegate(object sender, System.Timers.ElapsedEventArgs e) {
-					this.savedPoint = null;
-					this.RaisePropertyChanged(() => this.SavedPointVisible);
-					this.savedPointVisibleTimer.Dispose();
-					this.savedPointVisibleTimer = null;
+					timer.Dispose();
+					// Only the point this timer was started for is cleared; a newer point has its own
+					// timer.
+					if (System.Threading.Interlocked.CompareExchange(ref this.savedPoint, null, point) == point)
+						this.RaisePropertyChanged(() => this.SavedPointVisible);
 				};
 				this.savedPointVisibleTimer.Start();
 			}

@@ -47,6 +47,9 @@ namespace Brabenex.ViewModel.Map
         WaySegments.Clear();
         foreach (var node in WayNodes.Where(n => !n.IsActive).ToList())
           WayNodes.Remove(node);
+        // The floating node is left alone, so its path starts again from 0.
+        foreach (RulerWayNode node in WayNodes)
+          node.TotalDistance = 0;
 
         RaisePropertyChanged(() => FixedTotalCount);
         RaisePropertyChanged(() => TotalDistance);
