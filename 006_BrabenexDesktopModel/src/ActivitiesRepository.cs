@@ -158,7 +158,7 @@ namespace Brabenex.Desktop.Model
             {
                 filtered = filtered.Where(a => a.CalendarItems.Any(dd =>
                     ((dd.Type == ActivityCalendarItemType.SingleDate && from <= dd.DateFrom && to >= dd.DateFrom) ||
-                    (dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo != null && from <= dd.DateTo && to >= dd.DateFrom) ||
+                    (dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo != null && from <= dd.DateTo && (dd.DateFrom == null || to >= dd.DateFrom)) ||
                     (dd.Type != ActivityCalendarItemType.SingleDate && dd.DateTo == null))));
             }
 

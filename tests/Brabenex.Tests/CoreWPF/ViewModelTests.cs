@@ -102,8 +102,7 @@ namespace Brabenex.Tests.CoreWPF
             var records = Records();
             records.Add(new StartupAdRecord { StartupAdId = 2, Index = 2, CompanyId = BankId, Url = "", IsVisible = true });
             records.Add(new StartupAdRecord { StartupAdId = 3, Index = 3, CompanyId = MayakId, Url = "", IsVisible = true });
-            var dataFile = Path.Combine(Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]), "data.dat");
-            File.WriteAllBytes(dataFile, DataFiles.Snapshot(records).ToArray());
+            var dataFile = DataFiles.WriteBesideProgram(records);
             try {
                 var adsDb = new Database(new ListLogger());
                 ILastDisplayedStartupAdIndexStorage storage = new DesktopSettings();

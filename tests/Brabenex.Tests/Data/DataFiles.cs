@@ -70,6 +70,17 @@ namespace Brabenex.Tests.Data
         }
 
         /// <summary>
+        /// Writes the records as the data.dat beside the program, which Database reads before the
+        /// embedded one; the caller deletes the file whose path this returns.
+        /// </summary>
+        public static string WriteBesideProgram(IEnumerable<DataRecord> records)
+        {
+            var dataFile = Path.Combine(Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]), "data.dat");
+            File.WriteAllBytes(dataFile, Snapshot(records).ToArray());
+            return dataFile;
+        }
+
+        /// <summary>
         /// Writes the pack as u{updateNo}.dat of snapshot 1 under folder and describes it for updInfo.xml.
         /// </summary>
         public static DataUpdatePackageInfo WritePack(string folder, ClientDataUpdPack pack, int updateNo)

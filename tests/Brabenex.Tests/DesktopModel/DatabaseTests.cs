@@ -47,8 +47,7 @@ namespace Brabenex.Tests.DesktopModel
         {
             var records = Records();
             records.Add(new AddressRecord { AddressId = Naberezhnaya2Id + 1, HouseNo = "7" });
-            var dataFile = Path.Combine(Path.GetDirectoryName(Environment.GetCommandLineArgs()[0]), "data.dat");
-            File.WriteAllBytes(dataFile, DataFiles.Snapshot(records).ToArray());
+            var dataFile = DataFiles.WriteBesideProgram(records);
             try {
                 var loaded = new Database(new ListLogger());
                 Assert.Equal("7", loaded.Addresses.Single(a => a.Street == null).Value);

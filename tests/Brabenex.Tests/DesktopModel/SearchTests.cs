@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Brabenex.Desktop.Data;
 using Brabenex.Desktop.Model;
 using Brabenex.Geom;
 using Brabenex.Model.Data;
@@ -100,6 +102,23 @@ namespace Brabenex.Tests.DesktopModel
             Assert.Equal(Sorted(new[] { Concert, Exhibition, ChessClub }), found[5]);
             Assert.Equal(7, results.Count);
             Assert.Equal(new[] { Exercise }, found[6]);
+        }
+
+        [Fact]
+        public void ActivityRangeWithoutStartIsFoundBeforeItsEnd()
+        {
+            var records = Records();
+            records.Add(new ActivityCalendarItemRecord { ActivityCalendarItemId = 5, ActivityId = ExhibitionId, Type = ActivityCalendarItemType.ContinuedDateRange, DateTo = new DateTime(2030, 7, 31) });
+            var dataFile = DataFiles.WriteBesideProgram(records);
+            try {
+                var search = new ActivitySearch(new Database(new ListLogger()));
+                IEnumerable<IActivity> found = null;
+                search.NewSearchResult += (s, e) => found = e.Activities;
+                search.FindActivitiesFiltered(new ActivitiesQueryFilterParams(null, null, null, null, new DateTime(2030, 7, 1), new DateTime(2030, 7, 31)));
+                Assert.Contains(Exhibition, found.Select(a => a.Name));
+            } finally {
+                File.Delete(dataFile);
+            }
         }
 
         [Fact]
