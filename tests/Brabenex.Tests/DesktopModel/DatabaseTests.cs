@@ -57,7 +57,7 @@ namespace Brabenex.Tests.DesktopModel
         }
 
         /// <summary>
-        /// The shipped 006_BrabenexDesktopModel/data.dat is what SampleCity writes.
+        /// The shipped Brabenex.Desktop.Model/data.dat is what SampleCity writes.
         /// BRABENEX_WRITE_DATA=1 dotnet test Brabenex.sln --filter WriteShippedData writes it again;
         /// the next build embeds it.
         /// </summary>
@@ -72,7 +72,7 @@ namespace Brabenex.Tests.DesktopModel
 
         private static string ShippedDataPath([CallerFilePath] string source = "")
         {
-            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "..", "006_BrabenexDesktopModel", "data.dat");
+            return Path.Combine(Path.GetDirectoryName(source), "..", "..", "..", "Brabenex.Desktop.Model", "data.dat");
         }
     }
 }

@@ -14,7 +14,7 @@ using Point = Brabenex.Geom.Point;
 namespace Brabenex.Tests.DesktopModel
 {
     /// <summary>
-    /// The sample city shipped as 006_BrabenexDesktopModel/data.dat (DatabaseTests.WriteShippedData
+    /// The sample city shipped as Brabenex.Desktop.Model/data.dat (DatabaseTests.WriteShippedData
     /// writes it again): three streets by a river, five buildings, four companies, four activities
     /// and bus 5, a few hundred metres around Lon, Lat. Places are given in metres east and north of
     /// that centre (At). Buildings are listed north to south, the order the map paints them in.
