@@ -1119,7 +1119,7 @@ namespace Brabenex.View.Map.Rendering {
                 }
                 
                 // The hit radius is half the icon size plus one pixel, converted to world units.
-                if(location.IsWithinRaduis(stop.Location, (settings.StopIconSize / 2.0 + 1) / viewPort.Resolution)) {
+                if(location.IsWithinRadius(stop.Location, (settings.StopIconSize / 2.0 + 1) / viewPort.Resolution)) {
                     return stop;
                 }
             }
@@ -1194,7 +1194,7 @@ namespace Brabenex.View.Map.Rendering {
                     }
                     float width = settings.GetRoadWidth(road.RoadType).ValueInWorldUnits(res);
                     // The hit tolerance equals the drawn road width in world units.
-                    if(road.Geom.IsWithinRaduis(location, width)) {
+                    if(road.Geom.IsWithinRadius(location, width)) {
                         return road;
                     }
                 }

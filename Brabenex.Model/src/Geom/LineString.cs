@@ -34,10 +34,10 @@ namespace Brabenex.Geom
             return best;
         }
 
-        public bool IsWithinRaduis(Point p, double radius)
+        public bool IsWithinRadius(Point p, double radius)
         {
             var closest = ClosestPointTo(p);
-            return closest != null && closest.IsWithinRaduis(p, radius);
+            return closest != null && closest.IsWithinRadius(p, radius);
         }
 
         private static Point ClosestOnSegment(Point a, Point b, Point p)

@@ -50,7 +50,7 @@ namespace Brabenex.Geom
             return Math.Sqrt(SquaredDistanceTo(p));
         }
 
-        public bool IsWithinRaduis(Point p, double radius)
+        public bool IsWithinRadius(Point p, double radius)
         {
             return SquaredDistanceTo(p) <= radius * radius;
         }

@@ -59,8 +59,8 @@ namespace Brabenex.Tests.Model
         {
             var line = new LineString(new[] { new Point(0, 0), new Point(10, 0), new Point(10, 10) });
             Assert.Equal(new Point(4, 0), line.ClosestPointTo(new Point(4, 3)));
-            Assert.True(line.IsWithinRaduis(new Point(11, 5), 1));
-            Assert.False(line.IsWithinRaduis(new Point(5, 5), 4.9));
+            Assert.True(line.IsWithinRadius(new Point(11, 5), 1));
+            Assert.False(line.IsWithinRadius(new Point(5, 5), 4.9));
         }
     }
 }
