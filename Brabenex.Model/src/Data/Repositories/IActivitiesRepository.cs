@@ -31,14 +31,11 @@ namespace Brabenex.Model.Data.Repositories
 		/// </summary>
 		IActivity AddNewActivity();
 		IActivity GetActivityById(int activityId, IncludeChildren includeChildren = null);
-		/// <summary>
-		/// The parameters are named company but they take activities.
-		/// </summary>
-		void RemoveRubric(IActivity company, IActivityRubric rubric);
-		void AddRubric(IActivity company, IActivityRubric rubric);
+		void RemoveRubric(IActivity activity, IActivityRubric rubric);
+		void AddRubric(IActivity activity, IActivityRubric rubric);
 		void RemoveContact(IContact contact);
-		IContact AddNewActivityContact(IActivity company);
-		void RemoveActivity(IActivity company);
+		IContact AddNewActivityContact(IActivity activity);
+		void RemoveActivity(IActivity activity);
 		void AddCompany(IActivity activity, ICompany company, ActivityCompanyRole role);
 		void RemoveCompany(IActivity activity, IActivityCompany actCompany);
 		/// <summary>
