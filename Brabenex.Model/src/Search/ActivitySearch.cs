@@ -51,7 +51,7 @@ namespace Brabenex.Model.Search
         /// Every result is published through NewSearchResult, including an empty one. A missing
         /// match or an unhandled query type yields an empty list, never null.
         /// </summary>
-        public void FindActivities(ActivitySearchQueryInfo query, bool addToHistory = true, bool activateCompaniesNavigator = true)
+        public void FindActivities(ActivitySearchQueryInfo query, bool addToHistory = true, bool activateActivitiesNavigator = true)
         {
             // The query is recorded before it runs, so it stays in the history even when the
             // lookup throws.
@@ -116,7 +116,7 @@ namespace Brabenex.Model.Search
             else
                 activities = ApplyFilter(activities);
 
-            RaiseNewSearchResult(query, activities, activateCompaniesNavigator);
+            RaiseNewSearchResult(query, activities, activateActivitiesNavigator);
         }
 
         /// <summary>
