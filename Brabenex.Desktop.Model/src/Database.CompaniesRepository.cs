@@ -32,7 +32,7 @@ namespace Brabenex.Desktop.Model
 			return db.Companies.AsEnumerable();
 		}
 
-		public IEnumerable<ICompany> GetCompanyByIds(IEnumerable<int> ids, IncludeChildren includeChildren = null)
+		public IEnumerable<ICompany> GetCompaniesByIds(IEnumerable<int> ids, IncludeChildren includeChildren = null)
 		{
 			// Lazy. Each id is looked up only when enumerated, in the caller's order, so an
 			// unknown id throws at that point.

@@ -211,7 +211,7 @@ namespace Brabenex.Model.Search
 					ids.Add(c.CompanyId);
 				}
 				// Each company is sent to the repository by its id only.
-				return new List<ICompany>(session.CompaniesRepo.GetCompanyByIds(ids, null));
+				return new List<ICompany>(session.CompaniesRepo.GetCompaniesByIds(ids, null));
 			}
 		}
 

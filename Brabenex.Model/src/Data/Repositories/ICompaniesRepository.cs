@@ -17,10 +17,7 @@ namespace Brabenex.Model.Data.Repositories
 		IEnumerable<ICompany> GetCompaniesByRubric(IRubric rubric, IncludeChildren includeChildren = null);
 		IEnumerable<ICompany> GetCompaniesByPhone(string phone, IncludeChildren includeChildren = null);		
 		IEnumerable<ICompany> GetStartupCompanies(IncludeChildren includeChildren = null);
-		/// <summary>
-		/// Returns a sequence even though the name is singular.
-		/// </summary>
-		IEnumerable<ICompany> GetCompanyByIds(IEnumerable<int> ids, IncludeChildren includeChildren = null);
+		IEnumerable<ICompany> GetCompaniesByIds(IEnumerable<int> ids, IncludeChildren includeChildren = null);
 
 		ICompany AddNewCompany();
 		ICompany GetCompanyById(int companyId, IncludeChildren includeChildren = null);
