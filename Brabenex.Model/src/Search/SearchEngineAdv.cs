@@ -155,33 +155,33 @@ namespace Brabenex.Model.Search
             Point pRight = null;
             if (m.Success)
             {
-                double y1 = double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
-                double x1 = double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
+                double lon = double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+                double lat = double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
                 // The order of the pair is not fixed: the larger value is taken as longitude. E.g.
                 // "59.5, 151.2" gives lon 151.2, lat 59.5.
-                if (y1 < x1)
+                if (lon < lat)
                 {
-                    double tmp = y1;
-                    y1 = x1;
-                    x1 = tmp;
+                    double tmp = lon;
+                    lon = lat;
+                    lat = tmp;
                 }
                 // Only coordinates within lon 150..152 and lat 59..60 are accepted; anything else
                 // is treated as ordinary text.
-                if (y1 >= 150 && y1 <= 152 && x1 >= 59 && x1 <= 60)
+                if (lon >= 150 && lon <= 152 && lat >= 59 && lat <= 60)
                 {
-                    pLeft = Projection.LonlatToNative(new Point(y1, x1));
+                    pLeft = Projection.LonlatToNative(new Point(lon, lat));
 
-                    y1 = double.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture);
-                    x1 = double.Parse(m.Groups[7].Value, CultureInfo.InvariantCulture);
-                    if (y1 < x1)
+                    lon = double.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture);
+                    lat = double.Parse(m.Groups[7].Value, CultureInfo.InvariantCulture);
+                    if (lon < lat)
                     {
-                        double tmp = y1;
-                        y1 = x1;
-                        x1 = tmp;
+                        double tmp = lon;
+                        lon = lat;
+                        lat = tmp;
                     }
-                    if (y1 >= 150 && y1 <= 152 && x1 >= 59 && x1 <= 60)
+                    if (lon >= 150 && lon <= 152 && lat >= 59 && lat <= 60)
                     {
-                        pRight = Projection.LonlatToNative(new Point(y1, x1));
+                        pRight = Projection.LonlatToNative(new Point(lon, lat));
                         // Both corners must be in range; if only the first is, the result is
                         // Extents.Empty and the single-point parse is tried next.
                         return new Extents(new Point[] { pLeft, pRight });
@@ -198,16 +198,16 @@ namespace Brabenex.Model.Search
             Match m = mapPointRe.Match(text);
             if (m.Success)
             {
-                double y1 = double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
-                double x1 = double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
-                if (y1 < x1)
+                double lon = double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+                double lat = double.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture);
+                if (lon < lat)
                 {
-                    double tmp = y1;
-                    y1 = x1;
-                    x1 = tmp;
+                    double tmp = lon;
+                    lon = lat;
+                    lat = tmp;
                 }
-                if (y1 >= 150 && y1 <= 152 && x1 >= 59 && x1 <= 60)
-                    return Projection.LonlatToNative(new Point(y1, x1));
+                if (lon >= 150 && lon <= 152 && lat >= 59 && lat <= 60)
+                    return Projection.LonlatToNative(new Point(lon, lat));
             }
 
             return null;
