@@ -30,11 +30,10 @@ namespace Brabenex.Model.Data
                 return null;
             }
 
-            var o = mapObject;
-            if (o != null) {
+            if (mapObject != null) {
                 switch (tag) {
-                    case "type": return o.Type.ToString().ToLower();
-                    case "label": return (!string.IsNullOrEmpty(o.Name)) ? o.Name : null;
+                    case "type": return mapObject.Type.ToString().ToLower();
+                    case "label": return (!string.IsNullOrEmpty(mapObject.Name)) ? mapObject.Name : null;
                 }
                 return null;
             }

@@ -174,9 +174,8 @@ namespace Brabenex.Model.Data.Entities
             }
 
             var d = date.Value;
-            TimeSpan dur = d.Subtract(anchor);
             // Rounded day count from today; within two days either way a word is used instead.
-            int days = (int)Math.Round(dur.TotalDays);
+            int days = (int)Math.Round(d.Subtract(anchor).TotalDays);
 
             if (days == -2) {
                 return "позавчера";
