@@ -224,7 +224,7 @@ namespace Brabenex.Model.Search
             // PushItemToResult treats as 200.
             state.Settings = settings ?? new SearchSettings();
 
-            // Вариант 0а: search area
+            // search area
             Extents extent = GetMapExtents(searchText);
             Point mapPoint;
             if (!extent.IsEmpty)
