@@ -160,9 +160,9 @@ namespace Brabenex.ViewModel.Map
         {
             double reso_inv = 1 / resolution;
             // Exact inverse of MapToScreen with h = 0.
-            double room_x = mapCenter.X + (x - width / 2) * reso_inv;
-            double room_y = mapCenter.Y + (y - height / 2) * reso_inv;
-            return new Point(room_x, room_y);
+            double map_x = mapCenter.X + (x - width / 2) * reso_inv;
+            double map_y = mapCenter.Y + (y - height / 2) * reso_inv;
+            return new Point(map_x, map_y);
         }
 
         /// <summary>
