@@ -78,7 +78,7 @@ namespace Brabenex.ViewModel
 		/// <summary>
 		/// Any value other than Free or Paid gives null.
 		/// </summary>
-		public static string GetAvailabilitySring(ActivityAvailability avail)
+		public static string GetAvailabilityString(ActivityAvailability avail)
 		{
 			switch (avail) {
 				case ActivityAvailability.Free:
@@ -89,7 +89,7 @@ namespace Brabenex.ViewModel
 			return null;
 		}
 
-		public string AvailabilityString { get { return GetAvailabilitySring(Activity.Availability); } }
+		public string AvailabilityString { get { return GetAvailabilityString(Activity.Availability); } }
 
 		public string DateTextHelper { get { return dateTextHelper; } }
 

@@ -208,7 +208,7 @@ namespace Brabenex.ViewModel
 
 			var installerTempPath = Environment.ExpandEnvironmentVariables("%TEMP%\\" + appInfo.AppId + "_Setup.exe");
 
-			bool downladed = false;
+			bool isDownloaded = false;
 
 			currentBgWorker.DoWork += (s, e) =>
 			                          	{
@@ -236,7 +236,7 @@ namespace Brabenex.ViewModel
 													if (size > 0 && downloaded == size || size <= 0 && read == 0)
 													{
 														currentBgWorker.ReportProgress(100);
-														downladed = true;
+														isDownloaded = true;
 													}
 			                          			}
 			                          		}
@@ -248,7 +248,7 @@ namespace Brabenex.ViewModel
 			                                   	};
 			currentBgWorker.RunWorkerCompleted += (s, e) =>
 			                                      	{
-			                                      		if (downladed)
+			                                      		if (isDownloaded)
 			                                      		{
 			                                      			RunInstaller(installerTempPath);
 			                                      			return;
