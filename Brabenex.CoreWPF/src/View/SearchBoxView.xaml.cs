@@ -251,8 +251,7 @@ namespace Brabenex.View
 				if (tmp is ListBoxItem)
 				{
 					// Assumes every list item's DataContext is a SearchBoxItemViewModel.
-					var xx = (SearchBoxItemViewModel)((ListBoxItem)tmp).DataContext;
-					VM.HandleMouseMoveOverItem(xx);
+					VM.HandleMouseMoveOverItem((SearchBoxItemViewModel)((ListBoxItem)tmp).DataContext);
 					break;
 				}
 			}
