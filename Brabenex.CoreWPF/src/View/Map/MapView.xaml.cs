@@ -172,7 +172,7 @@ namespace Brabenex.View.Map
     {
       // One wheel notch is 120 units. Integer division turns a 240 delta into 2 zoom steps, and a
       // delta below 120 gives 0.
-      var zoomDiff = e.Delta/120;  // 120... see http://msdn.microsoft.com/en-us/library/system.windows.input.mousewheeleventargs.delta.aspx
+      var zoomDiff = e.Delta/Mouse.MouseWheelDeltaForOneLine;  // 120... see http://msdn.microsoft.com/en-us/library/system.windows.input.mousewheeleventargs.delta.aspx
       var pos = e.GetPosition(mapImage);
 
       Keyboard.Focus(this);
