@@ -14,7 +14,7 @@ namespace Brabenex.View.Map
   {
     private struct Parameters
     {
-      private const double vPix = 700.0;
+      public const double vPix = 700.0;
       private const double minDuration = 0.3;
       private const double maxDuration = 5.0;
       public const double k = 700.0;
@@ -115,7 +115,7 @@ namespace Brabenex.View.Map
       if (double.IsNaN(p.r))
       {
         viewport.MapCenter = new Point(p.x2, p.y2);
-        viewport.Resolution = 700/p.h2;
+        viewport.Resolution = Parameters.vPix/p.h2;
         return;
       }
 
@@ -126,7 +126,7 @@ namespace Brabenex.View.Map
       viewport.MapCenter = new Point(p.x1 + (p.x2 - p.x1) * ct/p.d, p.y1 + (p.y2 - p.y1) * ct/p.d);
       var at2 = p.r * Math.Sin(at);
       // Converts the current height back to resolution using the same 700 factor as vPix.
-      viewport.Resolution = 700/(p.hMin + at2);
+      viewport.Resolution = Parameters.vPix/(p.hMin + at2);
     }
   }
 }
