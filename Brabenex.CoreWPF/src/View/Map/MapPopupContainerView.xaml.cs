@@ -56,7 +56,7 @@ namespace Brabenex.View.Map {
                 // An empty or null property name means every property changed, so the rect is
                 // refreshed then too.
                 if (e1.PropertyName == "ContentRect" || String.IsNullOrEmpty(e1.PropertyName)) {
-                    // Moves the view model flags are animated. Any other change jumps straight to
+                    // Moves that the view model flags are animated. Any other change jumps straight to
                     // the new rect.
                     if (mapPopup.Moved) {
                         MoveContentRect(mapPopup.ContentRect);

@@ -4,7 +4,7 @@ using Brabenex.Geom;
 namespace Brabenex.ViewModel.Messages
 {
     /// <summary>
-    /// Carries a visibility flag for the map icons that are checked when placed.
+    /// Carries a visibility flag for the map icons of offices that need an on-site check.
     /// </summary>
     public class UpdateNeedCheckOnPlaceMapIconsMessage
     {
