@@ -247,7 +247,7 @@ namespace Brabenex.Desktop.ViewModel
 
             UpdateServerSettings[] updateServers = this.GetUpdateServers();
 
-            this.dataUpdater.UpdateAsync("1.1.3", this.dbInfo, updateServers);
+            this.dataUpdater.UpdateAsync(VersionInfo.Version, this.dbInfo, updateServers);
             // Passing null raises PropertyChanged for every property, so computed ones such as
             // StatusMessage and IsInProgress refresh along with the reset of IsCompleted and
             // ResultType.

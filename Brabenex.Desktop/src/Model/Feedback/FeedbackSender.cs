@@ -108,8 +108,8 @@ namespace Brabenex.Model.Feedback
                     {
                         var requestModel = new FeedbackRequestModel
                         {
-                            Generator = "Brabenex.Desktop",
-                            GeneratorVersion = "1.1.3",
+                            Generator = Brabenex.Desktop.VersionInfo.AppId,
+                            GeneratorVersion = Brabenex.Desktop.VersionInfo.Version,
                             RequestDataType = data.GetType().Name,
                             Data = data
                         };
