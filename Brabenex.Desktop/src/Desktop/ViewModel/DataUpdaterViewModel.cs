@@ -265,7 +265,7 @@ namespace Brabenex.Desktop.ViewModel
 
         private UpdateServerSettings[] GetUpdateServers()
         {
-            UpdateServerSettings[] updateServers =
+            return
                (
                     from UpdateServerSettingsElement x in UpdateServerConfigSection.GetSection().Servers
                     select new UpdateServerSettings
@@ -278,7 +278,6 @@ namespace Brabenex.Desktop.ViewModel
                         IsOverInternet = true,
                     }
                 ).ToArray();
-            return updateServers;
         }
 
         

@@ -74,7 +74,7 @@ namespace Brabenex.Desktop.ViewModel
                     statManager.LogStartup();
                 }
                 companySearch.NewSearchResult += HandleNewSearchResult;
-                AddNewCompanyRequestCommand = new RelayCommand(new Action(HandleAddNewCompanyRequest));
+                AddNewCompanyRequestCommand = new RelayCommand(HandleAddNewCompanyRequest);
 
                 MessengerInstance.Register<ChmArticleIsShownMessage>(this, HandleChmArticleIsShownMessage);
                 MessengerInstance.Register<HiddenContactsAreShownMessage>(this, HandleHiddenContactsAreShownMessage);
