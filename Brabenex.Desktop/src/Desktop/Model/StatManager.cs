@@ -40,7 +40,7 @@ namespace Brabenex.Desktop.Model {
                 this.storage.TimesStarted = counter + 1;
                 //If user just started the app resetting starts counter whilst posting
                 //statistics info left current stat pack record date unaltered,
-                //we want to set it up right event if it is his first run towards
+                //we want to set it up right even if it is his first run towards
                 //next stat pack
                 if (counter == 0) {
                     // The first start in a new pack records when that pack began.

@@ -79,7 +79,7 @@ namespace Brabenex.Desktop.ViewModel
             SenderDetails = senderDetailsManager.Details;
             SenderSaveLocally = senderDetailsManager.IsSaved;
 
-            // The error types offered depend on whether a building was hit: NoBuildingOnMap makes
+            // The error types offered depend on whether a building was hit: AddBuilding makes
             // sense only for an empty spot.
             if (building != null)
             {
