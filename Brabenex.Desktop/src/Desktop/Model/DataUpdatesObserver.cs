@@ -27,17 +27,17 @@ namespace Brabenex.Desktop.Model {
             this.LastDataUpdate = dbInfo.LastUpdated;
             // A negative result means the database is newer than the stored date; a positive one
             // means the stored date is ahead; zero leaves the stored date as it is.
-            int date_updated_compared_to_last_checked = versionCheckInfo.LastDataSnapshotDate.CompareTo(LastDataUpdate);
+            int snapshotDateComparedToLastUpdate = versionCheckInfo.LastDataSnapshotDate.CompareTo(LastDataUpdate);
             //Update last fetched data timestamp in registry
             //and remember whether version updates were noticed
-            if (date_updated_compared_to_last_checked < 0) {
+            if (snapshotDateComparedToLastUpdate < 0) {
                 //We haven't performed app launch since the moment we fetched data,
                 //update happened since last application launch
                 versionCheckInfo.LastDataSnapshotDate = this.LastDataUpdate;
                 // Only a newer database counts as an update; a stored date that is ahead is reset
                 // without raising the flag.
                 this.WasDataUpdated = true;
-            } else if (date_updated_compared_to_last_checked > 0) {
+            } else if (snapshotDateComparedToLastUpdate > 0) {
                 //We haven't noticed previous data update since last app run,
                 //so we should update date stamp in registry
                 versionCheckInfo.LastDataSnapshotDate = this.LastDataUpdate;
