@@ -16,10 +16,10 @@ namespace Brabenex.Desktop.Data
             WebResponse response = WebRequest.Create(serverUrl + "updInfo.xml").GetResponse();
             Stream stream = response.GetResponseStream();
 
-            var streamWriter = new XmlSerializer(typeof(DataUpdatesInfo));
+            var serializer = new XmlSerializer(typeof(DataUpdatesInfo));
             using (response)
             {
-                return (DataUpdatesInfo)streamWriter.Deserialize(stream);
+                return (DataUpdatesInfo)serializer.Deserialize(stream);
             }
         }
 
@@ -30,9 +30,7 @@ namespace Brabenex.Desktop.Data
                 serverUrl += "/";
             }
             WebResponse response = WebRequest.Create(serverUrl + "Brabenex.Desktop_Setup_" + version + ".exe").GetResponse();
-            Stream stream = response.GetResponseStream();
-
-            return stream;
+            return response.GetResponseStream();
         }
 
         public Stream GetUpdatePackageStream(string serverUrl, int snapshotId, int updateNo)
@@ -42,9 +40,7 @@ namespace Brabenex.Desktop.Data
                 serverUrl += "/";
             }
             WebResponse response = WebRequest.Create(serverUrl + string.Format("s{0:0000}/u{1:0000}.dat", snapshotId, updateNo)).GetResponse();
-            Stream stream = response.GetResponseStream();
-
-            return stream;
+            return response.GetResponseStream();
         }
 
         public Stream GetBuildingSortIndexStream(string serverUrl, int snapshotId)
@@ -54,9 +50,7 @@ namespace Brabenex.Desktop.Data
                 serverUrl += "/";
             }
             WebResponse response = WebRequest.Create(serverUrl + string.Format("s{0:0000}/bsi.dat", snapshotId)).GetResponse();
-            Stream stream = response.GetResponseStream();
-
-            return stream;
+            return response.GetResponseStream();
         }
     }
 }
