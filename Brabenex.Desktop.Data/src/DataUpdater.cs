@@ -155,9 +155,9 @@ namespace Brabenex.Desktop.Data
                         // Проверим, что существует новая версия продукта
                         ReportProgress(DataUpdaterProgressState.CheckingUpdates, server, 0, 0);
 
-                        var ver1 = new Version(appVersion);
-                        var ver2 = new Version(updInfo.LastInstallerVersion);
-                        if (ver1.CompareTo(ver2) < 0)
+                        var currentVersion = new Version(appVersion);
+                        var lastInstallerVersion = new Version(updInfo.LastInstallerVersion);
+                        if (currentVersion.CompareTo(lastInstallerVersion) < 0)
                         {
                             logger.Debug("Текущая версия программы меньше версии, размещенной на сервере обновлений", server.Url);
 
@@ -279,7 +279,7 @@ namespace Brabenex.Desktop.Data
             if (cancellationPending)
                 resultType = DataUpdateResultType.Canceled;
 
-            var completedEventArgs = new DataUpdateCompletedEventArgs((DataUpdateResultType)((resultType.HasValue) ? resultType.GetValueOrDefault() : DataUpdateResultType.Error));
+            var completedEventArgs = new DataUpdateCompletedEventArgs(resultType ?? DataUpdateResultType.Error);
             asyncOperation.PostOperationCompleted(operationCompleted, completedEventArgs);
         }
 
