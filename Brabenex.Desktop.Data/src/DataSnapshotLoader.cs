@@ -190,40 +190,40 @@ namespace Brabenex.Desktop.Data
 
             if (deletedActivityKeys.Any())
             {
-                var activityPlaceData = Data[typeof(ActivityPlaceRecord)];
-                for (int i = activityPlaceData.Count - 1; i >= 0; i--)
+                var activityDependentData = Data[typeof(ActivityPlaceRecord)];
+                for (int i = activityDependentData.Count - 1; i >= 0; i--)
                 {
-                    var apr = (ActivityPlaceRecord)activityPlaceData.Values[i];
-                    if (deletedActivityKeys.Contains(apr.ActivityId))
+                    var record = (ActivityPlaceRecord)activityDependentData.Values[i];
+                    if (deletedActivityKeys.Contains(record.ActivityId))
                     {
-                        activityPlaceData.RemoveAt(i);
+                        activityDependentData.RemoveAt(i);
                     }
                 }
-                activityPlaceData = Data[typeof(ActivityCompanyRecord)];
-                for (int i = activityPlaceData.Count - 1; i >= 0; i--)
+                activityDependentData = Data[typeof(ActivityCompanyRecord)];
+                for (int i = activityDependentData.Count - 1; i >= 0; i--)
                 {
-                    var apr = (ActivityCompanyRecord)activityPlaceData.Values[i];
-                    if (deletedActivityKeys.Contains(apr.ActivityId))
+                    var record = (ActivityCompanyRecord)activityDependentData.Values[i];
+                    if (deletedActivityKeys.Contains(record.ActivityId))
                     {
-                        activityPlaceData.RemoveAt(i);
+                        activityDependentData.RemoveAt(i);
                     }
                 }
-                activityPlaceData = Data[typeof(ActivityCalendarItemRecord)];
-                for (int i = activityPlaceData.Count - 1; i >= 0; i--)
+                activityDependentData = Data[typeof(ActivityCalendarItemRecord)];
+                for (int i = activityDependentData.Count - 1; i >= 0; i--)
                 {
-                    var apr = (ActivityCalendarItemRecord)activityPlaceData.Values[i];
-                    if (deletedActivityKeys.Contains(apr.ActivityId))
+                    var record = (ActivityCalendarItemRecord)activityDependentData.Values[i];
+                    if (deletedActivityKeys.Contains(record.ActivityId))
                     {
-                        activityPlaceData.RemoveAt(i);
+                        activityDependentData.RemoveAt(i);
                     }
                 }
-                activityPlaceData = Data[typeof(ActivityRubricLinkRecord)];
-                for (int i = activityPlaceData.Count - 1; i >= 0; i--)
+                activityDependentData = Data[typeof(ActivityRubricLinkRecord)];
+                for (int i = activityDependentData.Count - 1; i >= 0; i--)
                 {
-                    var apr = (ActivityRubricLinkRecord)activityPlaceData.Values[i];
-                    if (deletedActivityKeys.Contains(apr.ActivityId))
+                    var record = (ActivityRubricLinkRecord)activityDependentData.Values[i];
+                    if (deletedActivityKeys.Contains(record.ActivityId))
                     {
-                        activityPlaceData.RemoveAt(i);
+                        activityDependentData.RemoveAt(i);
                     }
                 }
             }
