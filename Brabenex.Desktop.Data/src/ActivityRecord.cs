@@ -149,7 +149,7 @@ namespace Brabenex.Desktop.Data
 			}
 			else
 			{
-				writer.Write((int)-1);
+				writer.Write(-1);
 			}
 
 			if (ChmArticle != null && ChmArticle.Length > 0)
@@ -159,7 +159,7 @@ namespace Brabenex.Desktop.Data
 			}
 			else
 			{
-				writer.Write((int)-1);
+				writer.Write(-1);
 			}
 
 			writer.Write(PopupChmArticleOnExpand);

@@ -117,10 +117,9 @@ namespace Brabenex.Desktop.Data
             BuildingId = reader.ReadUInt16();
             AddressId = reader.ReadUInt16();
             BuildingType = reader.ReadByte();
-            Point[] vx = ReadVertices(reader);
             // Setting Geom rather than the field rebuilds roundedVertices from the vertices just
             // read.
-            Geom = new Polygon(vx);
+            Geom = new Polygon(ReadVertices(reader));
             LabelCenter = ReadPoint(reader);
             Floors = reader.ReadSingle();
             Name = reader.ReadString();

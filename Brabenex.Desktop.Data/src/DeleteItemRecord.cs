@@ -90,8 +90,7 @@ namespace Brabenex.Desktop.Data
             // expects the same layout for the item type.
             if (ItemKey is int)
             {
-                var ikey = (int)ItemKey;
-                writer.Write((UInt16)ikey);
+                writer.Write((UInt16)(int)ItemKey);
             }
             else if (ItemKey is IBinarySerializable)
             {
