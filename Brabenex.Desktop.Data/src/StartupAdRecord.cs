@@ -145,11 +145,9 @@ namespace Brabenex.Desktop.Data
 			    && IsVisible == x.IsVisible)
 
 			{
-			    DateTime? d0 = ExpireDate;
-			    DateTime? d1 = x.ExpireDate;
 			    // Two missing expire dates count as equal; otherwise both must be set and the same
 			    // day.
-			    if (d0.HasValue == d1.HasValue && (!d0.HasValue || d0.GetValueOrDefault() == d1.GetValueOrDefault()))
+			    if (ExpireDate == x.ExpireDate)
 			    {
 			        // The image bytes are compared last because they are the most expensive check.
 			        // UrlDestType takes no part in equality.
