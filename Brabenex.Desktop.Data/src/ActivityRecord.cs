@@ -176,8 +176,8 @@ namespace Brabenex.Desktop.Data
 			Name = reader.ReadString();
 			Availability = (ActivityAvailability)reader.ReadByte();
 			ShowAvailability = reader.ReadBoolean();
-			int mem = reader.ReadSByte();
-			MinAge = mem == -1 ? null : (int?)mem;
+			int value = reader.ReadSByte();
+			MinAge = value == -1 ? null : (int?)value;
 			TimeDetails = reader.ReadString();
 			TicketAndPriceDetails = reader.ReadString();
 			SpecialRequirements = reader.ReadString();
@@ -185,15 +185,15 @@ namespace Brabenex.Desktop.Data
 			FreeKeywords = reader.ReadString();
 			PaidKeywords = reader.ReadString();
 
-			mem = reader.ReadInt32();
-			if (mem > 0)
-				ImageInNavigator = reader.ReadBytes(mem);
+			value = reader.ReadInt32();
+			if (value > 0)
+				ImageInNavigator = reader.ReadBytes(value);
 			else
 				ImageInNavigator = null;
 
-			mem = reader.ReadInt32();
-			if (mem > 0)
-				ChmArticle = reader.ReadBytes(mem);
+			value = reader.ReadInt32();
+			if (value > 0)
+				ChmArticle = reader.ReadBytes(value);
 			else
 				ChmArticle = null;
 
