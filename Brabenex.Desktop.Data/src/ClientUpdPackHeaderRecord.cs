@@ -14,7 +14,7 @@ namespace Brabenex.Desktop.Data
 
         public DateTime LastUpdated { get; set; }
 
-        #region Completed
+        #region Overrides of DataRecord
         public override object Key
         {
             get { return SnapshotId; }
