@@ -18,7 +18,7 @@ namespace Brabenex.Desktop.Stat
         /// Number of consecutive failed flushes after which the flush timer stops. A successful
         /// flush resets the count.
         /// </summary>
-        private const int FaiedFlushAttemplsBeforeStop = 10;
+        private const int FailedFlushAttemptsBeforeStop = 10;
         /// <summary>
         /// Number of consecutive failed upload rounds after which the upload timer stops. A
         /// successful upload resets the count.
@@ -206,7 +206,7 @@ namespace Brabenex.Desktop.Stat
 
             // Ten consecutive failures stop the flush timer. Any success in between resets the
             // count to zero.
-            if (failedFlushAttempts >= FaiedFlushAttemplsBeforeStop)
+            if (failedFlushAttempts >= FailedFlushAttemptsBeforeStop)
             {
                 flushTimer.Stop();
                 
