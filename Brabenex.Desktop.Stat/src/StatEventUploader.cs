@@ -53,7 +53,7 @@ namespace Brabenex.Desktop.Stat
                 using (var response = (HttpWebResponse) request.GetResponse())
                 {
                     // Only status 200 counts as success.
-                    return (int) response.StatusCode == 200;
+                    return response.StatusCode == HttpStatusCode.OK;
                 }
             }
             catch (WebException)
