@@ -47,13 +47,12 @@ namespace Brabenex.Desktop.Stat
             // From bit 0: year offset 6 bits, month 4, day 5, hour 5, minute 6, second 6. Year
             // offset 2, month 3, day 5, 14:30:00 packs to 31921346. Seconds of 32 or more set the
             // sign bit.
-            int res = (year - ZeroYear) |
+            return (year - ZeroYear) |
                     month << 6 |
                     day << 10 |
                     hour << 15 |
                     minute << 20 |
                     second << 26;
-            return res;
         }
 
         internal static DateTime DateFromInt32(int val)

@@ -89,14 +89,12 @@ namespace Brabenex.Desktop.Stat
         /// </summary>
         public BinaryReader GetReader()
         {
-            var reader = new BinaryReader(file);
-            return reader;
+            return new BinaryReader(file);
         }
 
         public BinaryWriter GetWriter()
         {
-            var writer = new BinaryWriter(file);
-            return writer;
+            return new BinaryWriter(file);
         }
     }
 }

@@ -106,8 +106,7 @@ namespace Brabenex.Desktop.Stat {
       BinaryReader reader = file.GetReader();
       int eventsCount = reader.ReadInt32();
       for (int i = 0; i < eventsCount; i ++) {
-        StatEvent ev = serializer.DeserializeStatEvent(reader);
-        yield return ev;
+        yield return serializer.DeserializeStatEvent(reader);
       }
       
       //don't dispose the reader

@@ -58,8 +58,7 @@ namespace Brabenex.Desktop.Stat
             Events = new List<StatEvent>(count);
             while (count-- > 0)
             {
-                var ev = eventSerializer.DeserializeStatEvent(reader);
-                Events.Add(ev);
+                Events.Add(eventSerializer.DeserializeStatEvent(reader));
             }
         }
     }
