@@ -940,9 +940,9 @@ namespace Brabenex.Desktop.Model {
 		}
 
 		/// <summary>
-		/// incluseStops is ignored. The whole graph, stops included, is always loaded.
+		/// includeStops is ignored. The whole graph, stops included, is always loaded.
 		/// </summary>
-		public IEnumerable<IPTRouteMaster> GetRoutes(bool incluseStops)
+		public IEnumerable<IPTRouteMaster> GetRoutes(bool includeStops)
 		{
 			return this.PTRouteMasters.OrderBy(rs => rs, routeMasterComparer);
 		}

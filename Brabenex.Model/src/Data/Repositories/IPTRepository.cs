@@ -11,9 +11,9 @@ namespace Brabenex.Model.Data.Repositories
 		IEnumerable<IPTStop> GetStops();
 		IEnumerable<IPTRouteMaster> GetRoutesByStop(IPTStop stop);
 		/// <summary>
-		/// The incluseStops flag chooses whether route stops are loaded together with the routes.
+		/// The includeStops flag chooses whether route stops are loaded together with the routes.
 		/// </summary>
-		IEnumerable<IPTRouteMaster> GetRoutes(bool incluseStops);
+		IEnumerable<IPTRouteMaster> GetRoutes(bool includeStops);
 		/// <summary>
 		/// Returns a fully loaded copy of a route master that may have been loaded only partly.
 		/// </summary>
