@@ -63,8 +63,8 @@ namespace Brabenex.Desktop.Model
 				yield return com;
 			}
 			IEnumerable<IBuilding> builds = ((Address)address).Buildings;
-			foreach (var build in builds) {
-				IEnumerable<ICompanyOffice> coffices = (build as Building).CertainCompanyOffices;
+			foreach (var building in builds) {
+				IEnumerable<ICompanyOffice> coffices = (building as Building).CertainCompanyOffices;
 				foreach (var office in coffices) {
 					CompanyOffice off = (CompanyOffice)office;
 					if (companies.Contains(off.Company)) continue;

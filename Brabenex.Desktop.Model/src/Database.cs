@@ -644,16 +644,16 @@ namespace Brabenex.Desktop.Model {
 			foreach (StartupAdRecord record in startupAdsCollection.Values) {
 				// Startup ads keep raw ids instead of linked entities. Ids of 0 or less become
 				// null.
-				var company = record.CompanyId > 0 ? (int?)record.CompanyId : null;
-				var activity = record.ActivityId > 0 ? (int?)record.ActivityId : null;
+				var companyId = record.CompanyId > 0 ? (int?)record.CompanyId : null;
+				var activityId = record.ActivityId > 0 ? (int?)record.ActivityId : null;
 				var startupAd = new StartupAd {
 					StartupAdId = record.StartupAdId,
 					Index = record.Index,
 					ImageData = record.ImageData,
 					ImageWidth = record.ImageWidth,
 					ImageHeight = record.ImageHeight,
-					ActivityId = activity,
-					CompanyId = company,
+					ActivityId = activityId,
+					CompanyId = companyId,
 					Url = record.Url,
 					IsVisible = record.IsVisible,
 					UrlDestType = record.UrlDestType,

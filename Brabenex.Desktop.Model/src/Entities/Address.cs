@@ -68,9 +68,9 @@ namespace Brabenex.Desktop.Model.Entities
             {
                 if (CompanyOffices.Count > 0)
                     return true;
-                foreach (IBuilding _building in Buildings)
+                foreach (IBuilding building in Buildings)
                 {
-                    if (((Building)_building).CertainCompanyOffices.Count > 0)
+                    if (((Building)building).CertainCompanyOffices.Count > 0)
                         return true;
                 }
                 return false;

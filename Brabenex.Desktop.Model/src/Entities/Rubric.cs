@@ -30,8 +30,8 @@ namespace Brabenex.Desktop.Model.Entities
         {
             get
             {
-                int length = Name.LastIndexOf('/');
-                return length < 0 ? Name : Name.Substring(length + 1);
+                int index = Name.LastIndexOf('/');
+                return index < 0 ? Name : Name.Substring(index + 1);
             }
         }
 
