@@ -536,7 +536,7 @@ namespace Brabenex.Desktop.Model {
 				var mapAd = new MapAd {
 					ActivityPlace = activityPlace,
 					CompanyOffice = office,
-					DisplayMode = (MapAdDisplayMode)record.DisplayMode,
+					DisplayMode = record.DisplayMode,
 					ImageData = record.ImageData,
 					ImageWidth = record.ImageWidth,
 					ImageHeight = record.ImageHeight,
