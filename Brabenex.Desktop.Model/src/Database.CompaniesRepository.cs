@@ -55,17 +55,14 @@ namespace Brabenex.Desktop.Model
 		public IEnumerable<ICompany> GetCompaniesByAddress(IAddress address, IncludeChildren includeChildren)
 		{
 			List<ICompany> companies = new List<ICompany>();
-			IEnumerable<ICompanyOffice> offices = ((Address)address).CompanyOffices;
-			foreach (var office in offices) {
+			foreach (var office in ((Address)address).CompanyOffices) {
 				ICompany com = ((CompanyOffice)office).Company;
 				if (companies.Contains(com)) continue;
 				companies.Add(com);
 				yield return com;
 			}
-			IEnumerable<IBuilding> builds = ((Address)address).Buildings;
-			foreach (var building in builds) {
-				IEnumerable<ICompanyOffice> coffices = (building as Building).CertainCompanyOffices;
-				foreach (var office in coffices) {
+			foreach (var building in ((Address)address).Buildings) {
+				foreach (var office in (building as Building).CertainCompanyOffices) {
 					CompanyOffice off = (CompanyOffice)office;
 					if (companies.Contains(off.Company)) continue;
 					companies.Add(off.Company);

@@ -986,12 +986,10 @@ namespace Brabenex.Desktop.Model {
 			// DateTime.Today is local midnight, so an ad whose ExpireDate is midnight of a day is
 			// hidden from that day on. If ExpireDate carries a time of day, the ad stays visible
 			// for the rest of that day's date, because midnight is earlier than that time.
-			var ret = (from x in this.StartupAds
-					   where x.IsPublished && x.IsVisible && (x.ExpireDate == null || today < x.ExpireDate)
-					   orderby x.Index
-					   select x).ToList();
-
-			return ret;
+			return (from x in this.StartupAds
+					where x.IsPublished && x.IsVisible && (x.ExpireDate == null || today < x.ExpireDate)
+					orderby x.Index
+					select x).ToList();
 		}
 
 		#endregion
