@@ -14,7 +14,7 @@ namespace Brabenex.Desktop.Model.Entities
         /// </summary>
         public string SearchValue { get { return ContactHelper.GetSearchValue(Value); } }
 
-        #region Interface imlementations
+        #region Interface implementations
         bool IEquatable<IContact>.Equals(IContact other)
         {
             return this == other;
