@@ -536,7 +536,7 @@ namespace Brabenex.Desktop.Model {
 				var mapAd = new MapAd {
 					ActivityPlace = activityPlace,
 					CompanyOffice = office,
-					DisplayMode = (MapAdDisplayMode)record.DisplayMode,
+					DisplayMode = record.DisplayMode,
 					ImageData = record.ImageData,
 					ImageWidth = record.ImageWidth,
 					ImageHeight = record.ImageHeight,
@@ -644,16 +644,16 @@ namespace Brabenex.Desktop.Model {
 			foreach (StartupAdRecord record in startupAdsCollection.Values) {
 				// Startup ads keep raw ids instead of linked entities. Ids of 0 or less become
 				// null.
-				var company = record.CompanyId > 0 ? (int?)record.CompanyId : null;
-				var activity = record.ActivityId > 0 ? (int?)record.ActivityId : null;
+				var companyId = record.CompanyId > 0 ? (int?)record.CompanyId : null;
+				var activityId = record.ActivityId > 0 ? (int?)record.ActivityId : null;
 				var startupAd = new StartupAd {
 					StartupAdId = record.StartupAdId,
 					Index = record.Index,
 					ImageData = record.ImageData,
 					ImageWidth = record.ImageWidth,
 					ImageHeight = record.ImageHeight,
-					ActivityId = activity,
-					CompanyId = company,
+					ActivityId = activityId,
+					CompanyId = companyId,
 					Url = record.Url,
 					IsVisible = record.IsVisible,
 					UrlDestType = record.UrlDestType,
@@ -986,12 +986,10 @@ namespace Brabenex.Desktop.Model {
 			// DateTime.Today is local midnight, so an ad whose ExpireDate is midnight of a day is
 			// hidden from that day on. If ExpireDate carries a time of day, the ad stays visible
 			// for the rest of that day's date, because midnight is earlier than that time.
-			var ret = (from x in this.StartupAds
-					   where x.IsPublished && x.IsVisible && (x.ExpireDate == null || today < x.ExpireDate)
-					   orderby x.Index
-					   select x).ToList();
-
-			return ret;
+			return (from x in this.StartupAds
+					where x.IsPublished && x.IsVisible && (x.ExpireDate == null || today < x.ExpireDate)
+					orderby x.Index
+					select x).ToList();
 		}
 
 		#endregion
