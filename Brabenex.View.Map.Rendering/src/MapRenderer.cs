@@ -571,8 +571,8 @@ namespace Brabenex.View.Map.Rendering {
         /// </summary>
         private void DrawBuilding(Graphics gr, Viewport viewport, IBuilding building, bool pseudo3D, bool drawLabel,
             bool selected) {
-            float res = (float)viewport.Resolution;
-            float zoom = (float)viewport.Zoom;
+            float res = viewport.Resolution;
+            float zoom = viewport.Zoom;
             var buildingHeight = building.Height;
 
             // Sets the width on the pen shared through settings, so the frame keeps a constant
@@ -676,7 +676,7 @@ namespace Brabenex.View.Map.Rendering {
             var oldState = gr.Save();
             try {
                 var gd = glyphsProvider.GetGlyphData(charNode.Character);
-                gr.TranslateTransform((float)charNode.Position.X, (float)charNode.Position.Y);
+                gr.TranslateTransform(charNode.Position.X, charNode.Position.Y);
                 gr.RotateTransform((float)(charNode.Rotation * 180 / Math.PI));
                 float scale = glyphsProvider.GetScale(size);
                 gr.ScaleTransform(scale, scale);

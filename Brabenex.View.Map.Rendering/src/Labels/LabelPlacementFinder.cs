@@ -139,12 +139,12 @@ namespace Brabenex.View.Map.Rendering.Labels
 			if (settings.LabelPositionTolerance > 0)
 			{
 				searchIterations = settings.LabelPositionTolerance;
-				searchStep = Math.Max(1, (float)settings.LabelPositionTolerance / 100);
+				searchStep = Math.Max(1, settings.LabelPositionTolerance / 100);
 			}
 			else
 			{
 				searchIterations = space / 2;
-				searchStep = Math.Max(1, (float)space / 100);
+				searchStep = Math.Max(1, space / 100);
 			}
 
 			bool firstSegment = true;
