@@ -15,7 +15,7 @@ namespace Brabenex.View.Map.Rendering
         
             
             // Opacity 0.5 gives alpha 127; rgb must carry no alpha bits.
-            return Color.FromArgb((int)(opacity * 255) << 24 | rgb);;
+            return Color.FromArgb((int)(opacity * 255) << 24 | rgb);
         }
 
         public static Color Opacitied(Color input, double opacity)  {
