@@ -134,7 +134,7 @@ namespace Brabenex.View.Map.Rendering
             foreach (var crossedBuildingInfo in GetCrossedBuildings(building))
             {
                 // True means the new building is painted after this one.
-                bool utask = CompareBuildings(building.Geom, crossedBuildingInfo.building.Geom) >= 0;
+                bool paintedAfter = CompareBuildings(building.Geom, crossedBuildingInfo.building.Geom) >= 0;
                 if (firstCrossedBList == null)
                 {
                     firstCrossedBList = crossedBuildingInfo.bList;
@@ -145,7 +145,7 @@ namespace Brabenex.View.Map.Rendering
                 {
                     if (!firstFound)
                     {
-                        if (utask)
+                        if (paintedAfter)
                         {
                             // Moves the insertion point past every following member that also
                             // sorts before the new building.
@@ -181,7 +181,7 @@ namespace Brabenex.View.Map.Rendering
                     }
                     if (!secondFound)
                     {
-                        if (utask)
+                        if (paintedAfter)
                             secondFoundIndex = crossedBuildingInfo.bIndex + 1;
                         else
                         {
@@ -339,41 +339,41 @@ namespace Brabenex.View.Map.Rendering
             poly = poly.ClockWise ? poly : poly.Reversed();
 
             int count = poly.Vertices.Count;
-            List<IntPoint> poly01 = new List<IntPoint>(count);
-            List<IntPoint> poly02 = new List<IntPoint>(count);
+            List<IntPoint> basePoints = new List<IntPoint>(count);
+            List<IntPoint> shiftedPoints = new List<IntPoint>(count);
             foreach (Point p in poly.Vertices)
             {
-                poly01.Add(PointToIntPoint(p));
-                poly02.Add(PointToIntPoint(p + shift));
+                basePoints.Add(PointToIntPoint(p));
+                shiftedPoints.Add(PointToIntPoint(p + shift));
             }
 
-            Clipper clipp = new Clipper();
-            List<List<IntPoint>> noll_sol = new List<List<IntPoint>>();
+            Clipper clipper = new Clipper();
+            List<List<IntPoint>> union = new List<List<IntPoint>>();
 
             // The edges go from vertex k to vertex k+1, and the edge from the last vertex back to
             // vertex 0 is not swept.
             for (int k = 0; k < count - 1; k++)
             {
-                List<IntPoint> poly03 = new List<IntPoint>(5);
-                poly03.Add(poly01[k]);
-                poly03.Add(poly02[k]);
-                poly03.Add(poly02[k + 1]);
-                poly03.Add(poly01[k + 1]);
+                List<IntPoint> quad = new List<IntPoint>(5);
+                quad.Add(basePoints[k]);
+                quad.Add(shiftedPoints[k]);
+                quad.Add(shiftedPoints[k + 1]);
+                quad.Add(basePoints[k + 1]);
                 if (k == 0)
-                    clipp.AddPolygon(poly03, PolyType.ptSubject);
+                    clipper.AddPolygon(quad, PolyType.ptSubject);
                 else
                 {
-                    clipp.AddPolygon(poly03, PolyType.ptClip);
+                    clipper.AddPolygon(quad, PolyType.ptClip);
                     // The union is fed back as the subject, so the clipper always holds one
                     // accumulated shape plus the next quad.
-                    if (clipp.Execute(ClipType.ctUnion, noll_sol) && noll_sol.Count > 0)
+                    if (clipper.Execute(ClipType.ctUnion, union) && union.Count > 0)
                     {
-                        clipp.Clear();
-                        clipp.AddPolygons(noll_sol, PolyType.ptSubject);
+                        clipper.Clear();
+                        clipper.AddPolygons(union, PolyType.ptSubject);
                     }
                 }
             }
-            return noll_sol;
+            return union;
         }
 
         /// <summary>
