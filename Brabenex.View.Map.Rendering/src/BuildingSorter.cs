@@ -124,7 +124,7 @@ namespace Brabenex.View.Map.Rendering
             List<IBuilding> firstCrossedBList = null;
             int firstBListIndex = -1;
             List<IBuilding> secondCrossedBList = null;
-            int secondBIndex = -1;
+            int insertIndex = -1;
             bool firstFound = false;
             int secondFoundIndex = -1;
             bool secondFound = false;
@@ -149,14 +149,14 @@ namespace Brabenex.View.Map.Rendering
                         {
                             // Moves the insertion point past every following member that also
                             // sorts before the new building.
-                            secondBIndex = crossedBuildingInfo.bIndex + 1;
-                            while (secondBIndex < crossedBuildingInfo.bList.Count &&
-                                CompareBuildings(building.Geom, crossedBuildingInfo.bList[secondBIndex].Geom) >= 0)
-                                secondBIndex++;
+                            insertIndex = crossedBuildingInfo.bIndex + 1;
+                            while (insertIndex < crossedBuildingInfo.bList.Count &&
+                                CompareBuildings(building.Geom, crossedBuildingInfo.bList[insertIndex].Geom) >= 0)
+                                insertIndex++;
                         }
                         else
                         {
-                            secondBIndex = crossedBuildingInfo.bIndex;
+                            insertIndex = crossedBuildingInfo.bIndex;
                             // The first member that must come after the new building fixes the
                             // insertion point for the whole first list.
                             firstFound = true;
@@ -166,13 +166,13 @@ namespace Brabenex.View.Map.Rendering
                 else
                 {
                     if (secondCrossedBList == null)
-                        InsertBuilding(firstBListIndex, firstCrossedBList, secondBIndex, building);
+                        InsertBuilding(firstBListIndex, firstCrossedBList, insertIndex, building);
 
                     if (!ReferenceEquals(secondCrossedBList, crossedBuildingInfo.bList))
                     {
                         if (secondCrossedBList != null)
-                            secondBIndex = MergeBLists(firstBListIndex, firstCrossedBList, secondCrossedBList,
-                                secondBIndex, secondFoundIndex);
+                            insertIndex = MergeBLists(firstBListIndex, firstCrossedBList, secondCrossedBList,
+                                insertIndex, secondFoundIndex);
                         secondCrossedBList = crossedBuildingInfo.bList;
                         // The absorbed list leaves bListSet. Its buildings are re-keyed inside
                         // MergeBLists.
@@ -194,9 +194,9 @@ namespace Brabenex.View.Map.Rendering
                 }
             }
             if (secondCrossedBList != null)
-                secondBIndex = MergeBLists(firstBListIndex, firstCrossedBList, secondCrossedBList, secondBIndex, secondFoundIndex);
+                insertIndex = MergeBLists(firstBListIndex, firstCrossedBList, secondCrossedBList, insertIndex, secondFoundIndex);
             else if (firstCrossedBList != null)
-                InsertBuilding(firstBListIndex, firstCrossedBList, secondBIndex, building);
+                InsertBuilding(firstBListIndex, firstCrossedBList, insertIndex, building);
             else
             {
                 var l = new List<IBuilding>();
