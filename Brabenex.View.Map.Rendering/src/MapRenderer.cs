@@ -1005,12 +1005,12 @@ namespace Brabenex.View.Map.Rendering {
                 if(!clipRect.IntersectsWith(street.Extents) || !RoadLabelVisible(street.RoadType, zoom)) {
                     continue;
                 }
-                var street2points = street.Points;
+                var streetPoints = street.Points;
                 if(alignLabelsToClipArea) {
                     sMerged.Clear();
                     var lastResult = SegmentRectIntersectionResultType.Unknown;
-                    for(int j = 1; j < street2points.Count; j++) {
-                        var seg = new Segment(street2points[j - 1], street2points[j]);
+                    for(int j = 1; j < streetPoints.Count; j++) {
+                        var seg = new Segment(streetPoints[j - 1], streetPoints[j]);
                         // Set when the current run ends inside this segment, which triggers label
                         // placement once the points collected so far have been added.
                         var addLastAddedAsA = false;
@@ -1068,7 +1068,7 @@ namespace Brabenex.View.Map.Rendering {
 
                         // A run needs at least two points. It is flushed when it leaves the clip
                         // or when the last segment is reached.
-                        if(sMerged.Count > 1 && (addLastAddedAsA || j == street2points.Count - 1)) {
+                        if(sMerged.Count > 1 && (addLastAddedAsA || j == streetPoints.Count - 1)) {
                             foreach(var sLP in finder.FindLinePlacements(street.Name, sMerged.ToArray(),
                                 fontSize, labelSettings)) {
                                 yield return sLP;
@@ -1077,7 +1077,7 @@ namespace Brabenex.View.Map.Rendering {
                         }
                     }
                 } else {
-                    foreach(var sLP in finder.FindLinePlacements(street.Name, street2points.ToArray(),
+                    foreach(var sLP in finder.FindLinePlacements(street.Name, streetPoints.ToArray(),
                         fontSize, labelSettings)) {
                         yield return sLP;
                     }
