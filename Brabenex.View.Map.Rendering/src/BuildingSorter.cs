@@ -108,7 +108,7 @@ namespace Brabenex.View.Map.Rendering
             // The raised outline reaches 6 * Height toward smaller Y. This factor must match
             // zFactor in AreBuildingsOverlapping and the query box in GetCrossedBuildings, or
             // overlapping buildings would not be found.
-            e.YMin -= 6*building.Height;
+            e.YMin -= MapRenderer.BuildingHeightWorldToScreenFactor * building.Height;
             var qi = new QuadTreeItem(bListIndex, building);
             qTree.Insert(qi, e);
             qTreeItemsHash.Add(building, qi);
@@ -281,7 +281,7 @@ namespace Brabenex.View.Map.Rendering
         private IEnumerable<CrossedBuildingInfo> GetCrossedBuildings(IBuilding building)
         {
             Extents extent = new Extents(building.Geom);
-            extent.YMin -= 6 * building.Height;
+            extent.YMin -= MapRenderer.BuildingHeightWorldToScreenFactor * building.Height;
 
             // The quad tree gives box candidates only. The polygon test keeps real overlaps.
             // IndexOf makes each hit linear in its list's length.
