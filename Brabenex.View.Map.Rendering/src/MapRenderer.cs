@@ -195,8 +195,7 @@ namespace Brabenex.View.Map.Rendering {
             Assembly asm = Assembly.GetExecutingAssembly();
             var allResourceNames = asm.GetManifestResourceNames();
             var imageStream = asm.GetManifestResourceStream(resourceName);
-            var image = Image.FromStream(imageStream);
-            return image;
+            return Image.FromStream(imageStream);
         }
 
         /// <summary>
