@@ -195,8 +195,7 @@ namespace Brabenex.View.Map.Rendering {
             Assembly asm = Assembly.GetExecutingAssembly();
             var allResourceNames = asm.GetManifestResourceNames();
             var imageStream = asm.GetManifestResourceStream(resourceName);
-            var image = Image.FromStream(imageStream);
-            return image;
+            return Image.FromStream(imageStream);
         }
 
         /// <summary>
@@ -571,8 +570,8 @@ namespace Brabenex.View.Map.Rendering {
         /// </summary>
         private void DrawBuilding(Graphics gr, Viewport viewport, IBuilding building, bool pseudo3D, bool drawLabel,
             bool selected) {
-            float res = (float)viewport.Resolution;
-            float zoom = (float)viewport.Zoom;
+            float res = viewport.Resolution;
+            float zoom = viewport.Zoom;
             var buildingHeight = building.Height;
 
             // Sets the width on the pen shared through settings, so the frame keeps a constant
@@ -676,7 +675,7 @@ namespace Brabenex.View.Map.Rendering {
             var oldState = gr.Save();
             try {
                 var gd = glyphsProvider.GetGlyphData(charNode.Character);
-                gr.TranslateTransform((float)charNode.Position.X, (float)charNode.Position.Y);
+                gr.TranslateTransform(charNode.Position.X, charNode.Position.Y);
                 gr.RotateTransform((float)(charNode.Rotation * 180 / Math.PI));
                 float scale = glyphsProvider.GetScale(size);
                 gr.ScaleTransform(scale, scale);
@@ -1005,12 +1004,12 @@ namespace Brabenex.View.Map.Rendering {
                 if(!clipRect.IntersectsWith(street.Extents) || !RoadLabelVisible(street.RoadType, zoom)) {
                     continue;
                 }
-                var street2points = street.Points;
+                var streetPoints = street.Points;
                 if(alignLabelsToClipArea) {
                     sMerged.Clear();
                     var lastResult = SegmentRectIntersectionResultType.Unknown;
-                    for(int j = 1; j < street2points.Count; j++) {
-                        var seg = new Segment(street2points[j - 1], street2points[j]);
+                    for(int j = 1; j < streetPoints.Count; j++) {
+                        var seg = new Segment(streetPoints[j - 1], streetPoints[j]);
                         // Set when the current run ends inside this segment, which triggers label
                         // placement once the points collected so far have been added.
                         var addLastAddedAsA = false;
@@ -1068,7 +1067,7 @@ namespace Brabenex.View.Map.Rendering {
 
                         // A run needs at least two points. It is flushed when it leaves the clip
                         // or when the last segment is reached.
-                        if(sMerged.Count > 1 && (addLastAddedAsA || j == street2points.Count - 1)) {
+                        if(sMerged.Count > 1 && (addLastAddedAsA || j == streetPoints.Count - 1)) {
                             foreach(var sLP in finder.FindLinePlacements(street.Name, sMerged.ToArray(),
                                 fontSize, labelSettings)) {
                                 yield return sLP;
@@ -1077,7 +1076,7 @@ namespace Brabenex.View.Map.Rendering {
                         }
                     }
                 } else {
-                    foreach(var sLP in finder.FindLinePlacements(street.Name, street2points.ToArray(),
+                    foreach(var sLP in finder.FindLinePlacements(street.Name, streetPoints.ToArray(),
                         fontSize, labelSettings)) {
                         yield return sLP;
                     }
